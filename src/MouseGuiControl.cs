@@ -1,0 +1,57 @@
+using UnityEngine;
+
+public class MouseGuiControl
+{
+	public MouseGuiControl()
+	{}
+	
+	public bool Changed
+	{
+		get;
+		private set;
+	}
+
+	public InputState State
+	{
+		get;
+		private set;
+	}
+
+	private E_PressState GetButtonState(int button)
+	{
+		if (Input.GetMouseButtonDown(button))
+		{
+			return E_PressState.Down;
+		}
+
+		if (Input.GetMouseButtonUp(button))
+		{
+			return E_PressState.Up;
+		}
+
+		// Down and Up win over held, so the first and last frame of a press report their edge
+		// state.
+		return Input.GetMouseButton(button) ? E_PressState.Pressed : E_PressState.None;
+	}
+
+	private InputState GetMouseState()
+	{
+		InputState state = new InputState()
+		{
+			Press0_State = GetButtonState(0),
+			Press0_Position = Input.mousePosition,
+
+			Press1_State = GetButtonState(1),
+			Press1_Position = Input.mousePosition
+		};
+
+		return state;
+	}
+
+	public void	Update()
+	{
+		// Changed is always cleared, and State is never assigned here, so it keeps its default
+		// value.
+		Changed = false;
+	}
+}
