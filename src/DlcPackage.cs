@@ -22,7 +22,7 @@ public class DlcPackage
     static readonly string Error_FileNotFound = "java.io.FileNotFoundException:";
 
     public bool isReady { get { return theObject != null; } }
-    public bool isCached { get { return true; } }
+    public bool isCached { get { return Caching.IsVersionCached(url, cachedVersion > 0 ? cachedVersion : version); } }
     public bool isLoadInProgress { get { return m_Www != null; } }
     public bool isUrlValid { get { return url != null && DateTime.Compare(DateTime.UtcNow, expirationDate) < 0; } }
     public bool isExpirationDateSet { get { return m_ExpirationDate != DateTime.MaxValue; } }

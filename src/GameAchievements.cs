@@ -97,7 +97,7 @@ public class GameAchievements : ScriptableObject
 
 	public void SaveLocalAchievements()
 	{
-		string jsonData = LitJson.JsonMapper.ToJson( m_Achievements, false );
+		string jsonData = LitJson.JsonMapper.ToJson( m_Achievements );
 		GameSave.SaveAchievementsMeta( "Al", jsonData );
 	}
 

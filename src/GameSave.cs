@@ -202,7 +202,7 @@ public static class GameSave
 		set
 		{
 			// This setter does not call Write. A null value is stored as an empty JSON array.
-			PlayerPrefs.SetString("IAPTransactions", (value != null) ? JsonMapper.ToJson(value, false) : "[]");
+			PlayerPrefs.SetString("IAPTransactions", (value != null) ? JsonMapper.ToJson(value) : "[]");
 		}
 	}
 
@@ -679,7 +679,7 @@ public static class GameSave
 			newStatuses[products[i].ProductInfo.ProductId] = products[i].NewStatus & ProductDlc.E_NewStatus.NewInCollection;
 		}
 
-		PlayerPrefs.SetString("ProductIndex.NewStatuses", JsonMapper.ToJson(newStatuses, false));
+		PlayerPrefs.SetString("ProductIndex.NewStatuses", JsonMapper.ToJson(newStatuses));
 		Write();
 	}
 
@@ -707,7 +707,7 @@ public static class GameSave
 			cachedVersions.Remove(productId);
 		}
 
-		PlayerPrefs.SetString("ProductDLCs.CachedVersions", JsonMapper.ToJson(cachedVersions, false));
+		PlayerPrefs.SetString("ProductDLCs.CachedVersions", JsonMapper.ToJson(cachedVersions));
 		Write();
 	}
 

@@ -1,6 +1,6 @@
 using System;
 using System.Collections;
-using BuildInfo;
+using static BuildInfo;
 using LitJson;
 using UnityEngine;
 
@@ -121,7 +121,7 @@ public class GameSettings
 
             currentGeneric.SetString(APP_VER, BuildInfo.Version.Version());
             currentGeneric.SetInt(VERSION, settings.Version);
-            currentGeneric.SetString(DATA, JsonMapper.ToJson(settings.Generic, false));
+            currentGeneric.SetString(DATA, JsonMapper.ToJson(settings.Generic));
             currentGeneric.Save();
         }
 

@@ -323,7 +323,7 @@ public abstract class GuiFrontendTelrotro : GuiFrontend
             HideScreen<GuiViewPopupConnectingTelrotroStore>();
         }
         
-        if (result == IAP.E_Buy.Failed || result == IAP.E_Buy.Cancelled)
+        if (result == IAP.E_Buy.FAIL || result == IAP.E_Buy.CANCEL)
         {
             ShowError(E_Error.BuyIapFailed);
         }

@@ -18,10 +18,18 @@ public class GuiViewPopUpAchievement : GuiViewTextBox
 	
 	public void ShowPopUpAchievement(string txt)
 	{
+		Caption.Text = txt;
+		m_VisibleTime = 0.0f;
+		gameObject.SetActive(true);
+		m_GuiBehavAnim.Play();
 	}
 	
 	public void ShowPopUpAchievement(int txtID)
 	{
+		Caption.TextID = txtID;
+		m_VisibleTime = 0.0f;
+		gameObject.SetActive(true);
+		m_GuiBehavAnim.Play();
 	}
 	
 	public void HidePopUpAchievement()

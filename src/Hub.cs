@@ -131,7 +131,7 @@ public class Hub : TelrotroBase
             bool loadFromPCC = false;
             TextDatabase.DataProvider = new TextDatabaseTelrotroDataProvider(loadFromPCC);
 
-            TextDatabase.Language = (Options.Instance.SelectedLanguage == Options.E_Language.Auto) ? GameLanguageExtension.ToGameLanguage(Application.systemLanguage) : Options.Instance.SelectedLanguage;
+            TextDatabase.Language = (Options.Instance.SelectedLanguage == GameLanguage.Auto) ? GameLanguageExtension.ToGameLanguage(Application.systemLanguage) : Options.Instance.SelectedLanguage;
         }
 
         if (PersistentInfo.Instance.loadingProgress <= 0f)

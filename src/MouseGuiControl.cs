@@ -50,8 +50,9 @@ public class MouseGuiControl
 
 	public void	Update()
 	{
-		// Changed is always cleared, and State is never assigned here, so it keeps its default
-		// value.
-		Changed = false;
+		// Changed tells whether the state differs from the last frame's.
+		InputState state = GetMouseState();
+		Changed = state != State;
+		State = state;
 	}
 }

@@ -133,7 +133,7 @@ public class Part : MonoBehaviour
         // Reset here; it stays -1 unless a MultiPart's Awake assigns it later.
         multiPartIndex = -1;
 
-        model = GameObjectUtils.GetFirstComponentUpward<Model>(gameObject);
+        model = GameObjectExtension.GetFirstComponentUpward<Model>(gameObject);
         // Falls back to the game's current model when no Model exists above this part in the
         // hierarchy.
         if (model == null)

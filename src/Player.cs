@@ -126,7 +126,7 @@ public class Player : MonoBehaviour, IInputManagerDisabledConditionProvider
         bool didAction = false;
 
         // Update controllers
-        
+        guiInputController.Update(false);
         cameraInputController.Update();
     
         

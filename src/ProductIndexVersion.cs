@@ -25,7 +25,10 @@ public sealed class ProductIndexVersion
 
     public string ToJson(bool pretty_print = false)
     {
-        string data = JsonMapper.ToJson(this, pretty_print);
+        JsonWriter writer = new JsonWriter();
+        writer.PrettyPrint = pretty_print;
+        JsonMapper.ToJson(this, writer);
+        string data = writer.ToString();
         return data;
     }
 

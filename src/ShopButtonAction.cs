@@ -58,7 +58,7 @@ public class ShopButtonAction : ButtonActionBase
 		{
 			// Version values at or above Number mean no region is chosen yet, so the picker popup
 			// is shown first and the link opens when it closes.
-			if (Options.Instance.AmazonVersion >= AmazonPartnerSettings.NationalVersion.Number)
+			if (Options.Instance.AmazonVersion >= AmazonPartnerSettings.NationalVersion._Last)
 			{
 				GuiViewPopupAmazonSelect screen = GuiFrontendTelrotro.ShowScreen<GuiViewPopupAmazonSelect>();
 				screen.HasClosed += () => { OpenAmazonLink(); };
@@ -73,7 +73,7 @@ public class ShopButtonAction : ButtonActionBase
 		AmazonPartnerSettings.NationalVersion version = Options.Instance.AmazonVersion;
 		// If the picker closed without a region, the version is still at or above Number and no
 		// link is opened.
-		if (version < AmazonPartnerSettings.NationalVersion.Number)
+		if (version < AmazonPartnerSettings.NationalVersion._Last)
 		{
 			string url = AmazonPartnerSettings.GetUrl(AmazonProductID, version);
 			Etcetera.ShowWeb(url);

@@ -45,7 +45,7 @@ namespace UnityEngine {
 			s_Objects.Clear(); s_Enabled.Clear(); s_Coroutines.Clear(); s_Destroy.Clear();
 			s_Scenes.Clear(); s_SceneOrder.Clear(); s_PendingLevel = null; s_PendingOp = null;
 			Errors.Clear(); FrameCount = 0; QuitRequested = false;
-			Time.Reset(); Input.Reset();
+			Time.Reset(); Input.Reset(); Application.s_LogCallback = null;
 			Application.loadedLevelName = ""; Application.loadedLevel = -1;
 		}
 

@@ -65,6 +65,10 @@ namespace UnityEngine {
 		/// <summary>Forgets the data folder so that the next use reads the setting again (for tests).</summary>
 		public static void ResetDataPath() { s_DataPath = null; PlayerPrefs.Reload(); }
 
+		public delegate void LogCallback(string condition, string stackTrace, LogType type);
+		internal static LogCallback s_LogCallback;
+		public static void RegisterLogCallback(LogCallback handler) { s_LogCallback = handler; }
+
 		public static void LoadLevel(string name) { EngineLoop.RequestLevel(name, null); }
 		public static AsyncOperation LoadLevelAsync(string name) { AsyncOperation op = new AsyncOperation(); EngineLoop.RequestLevel(name, op); return op; }
 		public static void Quit() { EngineLoop.Quit(); }
@@ -196,15 +200,17 @@ namespace UnityEngine {
 		}
 	}
 
+	public enum LogType { Error, Assert, Warning, Log, Exception }
+
 	public static class Debug {
 		public static bool isDebugBuild { get { return false; } }
-		public static void Log(object message) { Console.WriteLine(message); }
+		public static void Log(object message) { Console.WriteLine(message); Application.s_LogCallback?.Invoke(message + "", "", LogType.Log); }
 		public static void Log(object message, Object context) { Log(message); }
-		public static void LogWarning(object message) { Console.Error.WriteLine("Warning: " + message); }
+		public static void LogWarning(object message) { Console.Error.WriteLine("Warning: " + message); Application.s_LogCallback?.Invoke(message + "", "", LogType.Warning); }
 		public static void LogWarning(object message, Object context) { LogWarning(message); }
-		public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); EngineLoop.Errors.Add(message + ""); }
+		public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); EngineLoop.Errors.Add(message + ""); Application.s_LogCallback?.Invoke(message + "", "", LogType.Error); }
 		public static void LogError(object message, Object context) { LogError(message); }
-		public static void LogException(Exception exception) { Console.Error.WriteLine("Exception: " + exception); EngineLoop.Errors.Add(exception.ToString()); }
+		public static void LogException(Exception exception) { Console.Error.WriteLine("Exception: " + exception); EngineLoop.Errors.Add(exception.ToString()); Application.s_LogCallback?.Invoke(exception.Message, exception.StackTrace, LogType.Exception); }
 		public static void DrawLine(Vector3 start, Vector3 end) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }

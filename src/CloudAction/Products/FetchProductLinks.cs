@@ -46,7 +46,7 @@ namespace CloudAction.Products
 			// The receipt and signature are packed as a pair and sent to the server as a JSON
 			// string.
 			var purchaseData = new mu<string, string>( mfTrans.Receipt, mfTrans.Signature );
-			PurchaseData = JsonMapper.ToJson( purchaseData, false );
+			PurchaseData = JsonMapper.ToJson( purchaseData );
 			DeviceId = deviceId;
 			DdnaEvent = Analytics.DeltaDNA.SerializeTransaction( analEvent, false );
 		}

@@ -46,7 +46,7 @@ namespace CloudAction.Translations
 				this.Records = new TextDatabase.Record[jsonRecords.Count];
 
 				int i = 0;
-				foreach(JsonData.Pair jsonRecord in jsonRecords)
+				foreach(System.Collections.Generic.KeyValuePair<string, JsonData> jsonRecord in jsonRecords)
 				{
 					// Each JSON key must be an integer string, because int.Parse throws otherwise.
 					// Each value is cast to string.

@@ -1,0 +1,6 @@
+/// <summary>
+/// A container node; it only groups its children.
+/// </summary>
+public class GuiGroup : GuiBehaviour
+{
+}

@@ -1,0 +1,29 @@
+// Stand-in for HOTween v1's TweenVar (Holoville.HOTween): a float eased from a start to an end value over a duration,
+// driven by hand; written from the game's callers. Update takes the time elapsed since the start (not a frame's time)
+// and returns the value at it.
+namespace Holoville.HOTween {
+	public class TweenVar {
+		readonly float m_Start;
+		readonly float m_End;
+		readonly EaseType m_EaseType;
+
+		public float duration;
+
+		public float elapsed { get; private set; }
+		public float value { get; private set; }
+
+		public TweenVar(float startValue, float endValue, float duration, EaseType easeType) {
+			m_Start = startValue;
+			m_End = endValue;
+			m_EaseType = easeType;
+			this.duration = duration;
+			value = startValue;
+		}
+
+		public float Update(float elapsed) {
+			this.elapsed = elapsed < 0f ? 0f : (elapsed > duration ? duration : elapsed);
+			value = Ease.Apply(m_EaseType, this.elapsed, m_Start, m_End - m_Start, duration);
+			return value;
+		}
+	}
+}

@@ -1,0 +1,43 @@
+using System.Collections;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+namespace Telrotro.Tests {
+	public class RuntimeTests : EngineTest {
+		int m_Ticks;
+
+		IEnumerator Tick() {
+			while (true) { m_Ticks++; yield return null; }
+		}
+
+		void WriteTexts(GameLanguage language, string json) {
+			Directory.CreateDirectory(Path.Combine(DataFolder, "Texts"));
+			File.WriteAllText(Path.Combine(DataFolder, "Texts", language + ".json"), json);
+			TextDatabase.DataProvider = new TextDatabaseTelrotroDataProvider(true);
+			TextDatabase.Language = language;
+		}
+
+		[Fact]
+		public void CoroutinesRunOverFramesUntilStopped() {
+			Coroutine c = Coroutines.Start(Tick());
+			EngineLoop.StepFrames(3);
+			Assert.True(Coroutines.IsBusy(c));
+			int ticks = m_Ticks;
+			Assert.True(ticks >= 3);
+
+			Coroutines.Stop(c);
+			EngineLoop.StepFrames(3);
+			Assert.False(Coroutines.IsBusy(c));
+			Assert.Equal(ticks, m_Ticks);
+		}
+
+		[Fact]
+		public void TextDatabaseShowsAMissingIdAsHashId() {
+			WriteTexts(GameLanguage.German, "{\"1036\": \"Bewerten\"}");
+			Assert.Equal("Bewerten", TextDatabase.Localize[1036]);
+			Assert.False(TextDatabase.Contains(1037));
+			Assert.Equal("#1037", TextDatabase.Localize[1037]);
+		}
+	}
+}
