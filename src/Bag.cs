@@ -172,10 +172,10 @@ public class Bag : MonoBehaviour
 			visualPart = Instantiate(originalPart, dummyPart.position, dummyPart.rotation) as Part;
 			// destroy waste stuff
 
-			visualPart.DestroyOtherPartsInHierarchy();
+			TelrotroUtils.DestroyOtherPartsInHierarchy(visualPart);
 			visualPart.transform.parent = dummyPart;
-			visualPart.gameObject.SetIdentityLocalTransform();
-			visualPart.Show(E_ShowStyle.Normal, prepare: false, tween: true);
+			TelrotroUtils.SetIdentityLocalTransform(visualPart.gameObject);
+			visualPart.Show(E_ShowStyle.Normal, setMaterials: false, force: true);
 		}
 
 		// add the pair to the available parts

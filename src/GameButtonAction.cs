@@ -132,7 +132,7 @@ public class GameButtonAction : ButtonActionBase
         {
             // Shut down the model, etc etc ...
             Game.Instance.Model.Save_Json();
-            yield return Game.Instance.ChangeModel(null);
+            yield return Game.Instance.ChangeModel(null, false);
         }
 
         // Kill off any remaining co-routines to prevent crashes on tablet...
@@ -154,6 +154,6 @@ public class GameButtonAction : ButtonActionBase
             GameGui.Instance.CancelInvoke();
         }
 
-        PersistentInfo.LoadScene("shelf");
+        PersistentInfo.LoadScene("shelf", null);
     }
 }

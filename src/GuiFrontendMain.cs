@@ -152,7 +152,7 @@ public sealed class GuiFrontendMain : GuiFrontendTelrotro
         else
         {
             PushView(viewName_ScreenGameMode);
-            Game.Instance.ShowPhotoStudio(true);
+            Game.Instance.OpenPhotoStudio();
         }
     }
 

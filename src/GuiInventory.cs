@@ -321,7 +321,7 @@ public class GuiInventory : MonoBehaviour, IGuiListDataProvider
 			// Sorting and rendering run after all merges, so each icon is drawn once with its
 			// final item set.
 			m_Items[i].SortItems();
-			m_Items[i].RenderIcon();
+			m_Items[i].RenderIcon(true);
 		}
 		
 		if(model.CrossSectionMgr) model.CrossSectionMgr.ShowCrossSection(wasCrossSectionOn);

@@ -643,7 +643,7 @@ public class GuiMenuWorkbench : GuiMenuCommon
 		if(chooseModelShown && manualShown)
 			Game.Instance.AssemblyManual.Show(false, false);
 		else if(!chooseModelShown && !manualShown && Game.Instance.AssemblyManual)
-			Game.Instance.AssemblyManual.Show(true);
+			Game.Instance.AssemblyManual.Show(true, true);
 
 
 		// Overrides the showCeleb value assigned above, so the box view button's visibility comes

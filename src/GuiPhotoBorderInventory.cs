@@ -51,12 +51,12 @@ public class GuiPhotoBorderInventory : MonoBehaviour,
 	{
 		if (null == m_Scroller) m_Scroller = GetComponent<GuiScroller>();
 			
+		// use the photo border list of the effect manager
+		m_Items = PhotoEditor.Instance.photoEffectManager.photoBorders;
+
 		m_Scroller.DataProvider = this;
 		m_Scroller.ItemChanged += OnPhotoBorderChanged;	
 		m_Scroller.Selection = -1;
-
-		// use the photo border list of the effect manager
-		m_Items = PhotoEditor.Instance.photoEffectManager.photoBorders;
 
 	}
 

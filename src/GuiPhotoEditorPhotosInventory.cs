@@ -106,6 +106,7 @@ public class GuiPhotoEditorPhotosInventory : MonoBehaviour
 		
 		m_GridDataProvider.FillInternalStructure();
 		m_ScrollerGrid.Invalidate();
+		m_ScrollerInline.Invalidate();
 	}
 
 	//--------------------------------

@@ -107,12 +107,12 @@ public class GuiViewPopupShare : GuiView, IGuiListDataProvider {
 		m_TextInputMessage = GetChild<GuiTextInput>("ShareTextInput");
 		m_ShareButtonGuiList = GetChild<GuiList>("ShareButtonList");
 
+		MFImageSharing.Init();
+		GetAvailableShareOptions();
+
 		m_ShareButtonGuiList.DataProvider = this;
 		// Keeps the caret from taking focus off the message input when a share button is pressed.
 		m_ShareButtonGuiList.IsFocusable = false; // to avoid GuiCaret focus
-
-		MFImageSharing.Init();
-		GetAvailableShareOptions();
 	}
 
 	protected override void OnDeinitialize() {

@@ -72,12 +72,33 @@ public class MouseCameraControl
 	public void
 	Update()
 	{
-		// Only resets the flags each frame; every delta keeps its constructor value of zero.
-		Changed = false;
-		MoveActive = false;
-		PanActive = false;
+		// The left button turns the camera (move), the right one pans it, the wheel zooms and the
+		// middle button resets zoom and pan. Changed holds while there is input and for the frame
+		// after it, which hands on the zeroed deltas.
+		float mx = Input.GetAxis("Mouse X");
+		float my = Input.GetAxis("Mouse Y");
+
+		PanActive = Input.GetMouseButton(1);
+		MoveActive = Input.GetMouseButton(0) && !PanActive;
+		MoveDelta = MoveActive ? new Vector2(mx, my) : Vector2.zero;
+		PanDelta = PanActive ? new Vector2(mx, my) : Vector2.zero;
+		// A wheel notch (a tenth on the axis) changes the zoom factor by a tenth.
+		ZoomDelta = -Input.GetAxis("Mouse ScrollWheel") * 100.0f;
+		ResetZoom = ResetPan = Input.GetMouseButtonDown(2);
+
+		// The swapped mapping of MouseDragControl: horizontal motion is the vertical delta.
+		VerticalDelta = MoveDelta.x;
+		HorizontalDelta = MoveDelta.y;
+
+		bool active = MoveActive || PanActive || ZoomDelta != 0.0f || ResetZoom;
+		Changed = active || PrevActive || VerticalDelta != PrevVerticalDelta || HorizontalDelta != PrevHorizontalDelta;
+
+		PrevActive = active;
+		PrevVerticalDelta = VerticalDelta;
+		PrevHorizontalDelta = HorizontalDelta;
 	}
 
 	private float PrevVerticalDelta;
 	private float PrevHorizontalDelta;
+	private bool PrevActive;
 }

@@ -41,6 +41,8 @@ public class PaintShop : MonoBehaviour
 
     void Start ()
     {
+        // Paints that woke before the shop are registered now.
+        foreach ( Paint paint in FindObjectsOfType<Paint>() ) paintManager.RegisterPaint( paint );
         // The shop starts hidden. Show toggles activation and clears the selection.
         Show( false );
     }

@@ -6,6 +6,7 @@ public class PhotoAlbum : MonoBehaviour
 
     void Awake()
     {
+        Instance = this;
         // The album starts inactive until Show(true) activates it.
         gameObject.SetActive(false);
     }

@@ -209,6 +209,9 @@ public class PhotoEditor : MonoBehaviour
 
     void Start()
     {
+        // Effects and borders that woke before the editor are registered now.
+        foreach (PhotoEffectBase effect in FindObjectsOfType<PhotoEffectBase>()) photoEffectManager.RegisterPhotoEffect(effect);
+        foreach (PhotoBorderBase border in FindObjectsOfType<PhotoBorderBase>()) photoEffectManager.RegisterPhotoBorder(border);
         // Editor starts hidden once its components have woken and registered.
         gameObject.SetActive(false);
     }

@@ -80,6 +80,8 @@ public class PhotoStudio : MonoBehaviour
 	
 	void Start()
 	{
+		// Backgrounds that woke before the studio are registered now.
+		foreach( BackgroundBase background in FindObjectsOfType<BackgroundBase>() ) backgroundManager.RegisterBackground( background );
 		// The studio starts hidden; Show(true) refreshes the photo counter before activation.
 		Show( false );
 	}

@@ -127,6 +127,9 @@ public class Player : MonoBehaviour, IInputManagerDisabledConditionProvider
 
         // Update controllers
         guiInputController.Update(false);
+        didAction |= manualInputController.Update(didAction);
+        didAction |= partInputController.Update(didAction);
+        didAction |= photoStudioInputController.Update(didAction);
         cameraInputController.Update();
     
         

@@ -34,7 +34,27 @@ public sealed class Tutorial : SingletonMonoBehaviourPersistent<Tutorial> {
 		PhotoStudio,
 		InPhotoStudio,
 		MainMenu,
-		End
+		End,
+
+		// Steps of the menus and the inventory, named as their callers name them, at the place
+		// their comparisons give them among the steps above.
+		GiveUsAMoment = OpenManual,
+		FirstClosedPage = OpenManual,
+		OpenModelSelection_Menu = StartAssembly,
+		HighlightBottomParts = Orbit,
+		AddingFirstPiece = Orbit,
+		HighlightBottomParts_Done = SlideInventory,
+		DrillTutorial = SlideInventory,
+		InventoryBlinking = SlideInventory,
+		AssembleWithCursor = TurnThePage,
+		Wait_AssembleWithCursor = AssembleWholeModel,
+		FinishModel_Menu = PaintShop,
+		Assembled_1 = PaintShop,
+		AfterCarBuilt = PaintShop,
+		Painted_1 = StickerShop,
+		StickerPicked = PhotoStudio,
+		PhotoTaken = MainMenu,
+		Finished = End
 	}
 
 	[SerializeField]

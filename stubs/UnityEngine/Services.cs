@@ -146,6 +146,12 @@ namespace UnityEngine {
 
 	public enum KeyCode { None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, Menu = 319, Mouse0 = 323, Mouse1 = 324, Mouse2 = 325 }
 
+	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+	public struct Touch {
+		public Vector2 position { get; set; }
+		public TouchPhase phase { get; set; }
+	}
+
 	/// <summary>Input state: set by the start and the tests through the stand-in's own Set* calls, read by the game.</summary>
 	public static class Input {
 		static readonly bool[] s_Button = new bool[3], s_Down = new bool[3], s_Up = new bool[3];
@@ -161,7 +167,9 @@ namespace UnityEngine {
 		public static bool GetKeyDown(KeyCode key) { return s_KeysDown.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return s_KeysUp.Contains(key); }
 		public static bool anyKey { get { return s_Keys.Count > 0 || s_Button[0] || s_Button[1] || s_Button[2]; } }
+		/// <summary>No touch screen here: the mouse is the pointer.</summary>
 		public static int touchCount { get { return 0; } }
+		public static Touch GetTouch(int index) { throw new IndexOutOfRangeException("Index out of bounds."); }
 		public static bool multiTouchEnabled { get; set; }
 		/// <summary>The axes the game reads ("MouseX", "MouseY" and Unity's "Mouse X"/"Mouse Y" follow the mouse motion of the frame).</summary>
 		public static float GetAxis(string axisName) {

@@ -39,5 +39,12 @@ namespace Telrotro.Tests {
 			Assert.False(TextDatabase.Contains(1037));
 			Assert.Equal("#1037", TextDatabase.Localize[1037]);
 		}
+
+		[Fact]
+		public void DateTimeExtensionFormatsADateWithTheLanguagesPattern() {
+			WriteTexts(GameLanguage.German, "{\"99900103\": \"dd.MM.yyyy\", \"99900203\": \"HH.mm\", \"99900503\": \"Gestern\"}");
+			Assert.Equal("09.03.2015, 14.05", new System.DateTime(2015, 3, 9, 14, 5, 0).ToShortString(true, GeoRegion.Europe));
+			Assert.Equal("Gestern", CloudDateTime.Today.AddDays(-1).ToDaysString());
+		}
 	}
 }

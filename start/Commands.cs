@@ -1,0 +1,186 @@
+// The start's typed commands: the player's hand on the screen (through the engine's input) and the screen itself (show).
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using UnityEngine;
+
+namespace TelrotroStart {
+	public static class Commands {
+		/// <summary>Real milliseconds between frames, so that replies from the network come in while frames pass.</summary>
+		public static int FrameSleep = 15;
+
+		/// <summary>One frame of the player loop.</summary>
+		public static void Frame() {
+			EngineLoop.Step();
+			if (FrameSleep > 0) Thread.Sleep(FrameSleep);
+		}
+
+		public static void Frames(int n) {
+			for (int i = 0; i < n && !EngineLoop.QuitRequested; i++) Frame();
+		}
+
+		/// <summary>Runs one typed command; false ends the start.</summary>
+		public static bool Run(string line, TextWriter output) {
+			string[] words = line.Trim().Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+			if (words.Length == 0 || words[0].StartsWith("#")) return true;
+			try {
+				switch (words[0]) {
+					case "quit":
+					case "eof":
+						return false;
+					case "wait":
+						Frames(words.Length > 1 ? int.Parse(words[1], CultureInfo.InvariantCulture) : 1);
+						break;
+					case "tap":
+						Need(words, 2, "tap PATH");
+						output.WriteLine(Tap(Join(words, 1, words.Length)));
+						break;
+					case "drag":
+						Need(words, 4, "drag PATH DX DY");
+						output.WriteLine(Drag(Join(words, 1, words.Length - 2), Float(words[words.Length - 2]), Float(words[words.Length - 1])));
+						break;
+					case "key":
+						Need(words, 2, "key escape");
+						output.WriteLine(Key(words[1]));
+						break;
+					case "show":
+						output.Write(Show());
+						break;
+					default:
+						output.WriteLine("unknown command: " + words[0] + " (tap PATH, drag PATH DX DY, key escape, wait N, show, quit)");
+						break;
+				}
+			} catch (ArgumentException e) {
+				output.WriteLine(e.Message);
+			} catch (FormatException e) {
+				output.WriteLine(e.Message);
+			}
+			return true;
+		}
+
+		static void Need(string[] words, int count, string usage) {
+			if (words.Length < count) throw new ArgumentException("usage: " + usage);
+		}
+
+		// A path may hold spaces (the copies of a template are named "NAME (Instance)").
+		static string Join(string[] words, int from, int to) {
+			return string.Join(" ", words, from, to - from);
+		}
+
+		static float Float(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
+
+		// THE HAND
+
+		/// <summary>
+		/// Presses in one frame and releases in the next at the centre of the widget's screen rectangle.
+		/// </summary>
+		public static string Tap(string path) {
+			GuiBehaviour widget = Find(path);
+			Vector2 centre = widget.GuiTransform.ScreenPosition.center;
+			Press(centre);
+			Frame();
+			Release(centre);
+			Frame();
+			return "tap " + path + " at " + Point(centre) + (widget.gameObject.activeInHierarchy ? "" : " (not shown)");
+		}
+
+		/// <summary>
+		/// Presses at the centre of the widget, moves by (dx, dy) screen pixels (y down) over a few frames, releases.
+		/// </summary>
+		public static string Drag(string path, float dx, float dy) {
+			GuiBehaviour widget = Find(path);
+			Vector2 start = widget.GuiTransform.ScreenPosition.center;
+			const int steps = 6;
+			Press(start);
+			Frame();
+			for (int i = 1; i <= steps; i++) {
+				Move(start + new Vector2(dx, dy) * ((float)i / steps));
+				Frame();
+			}
+			Vector2 end = start + new Vector2(dx, dy);
+			Release(end);
+			Frame();
+			return "drag " + path + " from " + Point(start) + " to " + Point(end);
+		}
+
+		/// <summary>Presses a key in one frame and releases it in the next (Escape acts on the release).</summary>
+		public static string Key(string name) {
+			KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), name, true);
+			Input.SetKey(key, true);
+			Frame();
+			Input.SetKey(key, false);
+			Frame();
+			return "key " + key;
+		}
+
+		// Screen points here have y down, as the layouts give them; the engine's input has y up.
+		static void Move(Vector2 p) { Input.SetMousePosition(new Vector3(p.x, Screen.height - p.y, 0f)); }
+		static void Press(Vector2 p) { Move(p); Input.SetMouseButton(0, true); }
+		static void Release(Vector2 p) { Move(p); Input.SetMouseButton(0, false); }
+
+		static string Point(Vector2 p) {
+			return "(" + p.x.ToString("0", CultureInfo.InvariantCulture) + ", " + p.y.ToString("0", CultureInfo.InvariantCulture) + ")";
+		}
+
+		// THE SCREEN
+
+		/// <summary>The GUI frontend of the scene: the first shown one.</summary>
+		public static GuiFrontend Frontend {
+			get {
+				foreach (GuiFrontend f in UnityEngine.Object.FindObjectsOfType<GuiFrontend>())
+					if (f.isActiveAndEnabled) return f;
+				return null;
+			}
+		}
+
+		/// <summary>A node below the frontend by its '/'-separated path.</summary>
+		public static GuiBehaviour Find(string path) {
+			GuiFrontend frontend = Frontend;
+			if (frontend == null) throw new ArgumentException("no GUI frontend in the scene");
+			Transform t = frontend.transform.Find(path.Trim('/'));
+			GuiBehaviour node = t != null ? t.GetComponent<GuiBehaviour>() : null;
+			if (node == null) throw new ArgumentException("no widget " + path + " below " + frontend.name);
+			return node;
+		}
+
+		/// <summary>The frontend's view stack, then each shown widget of the top view with its path and text.</summary>
+		public static string Show() {
+			StringBuilder sb = new StringBuilder();
+			GuiFrontend frontend = Frontend;
+			sb.AppendLine("scene: " + Application.loadedLevelName + (frontend == null ? ", no GUI frontend" : ", frontend " + frontend.name));
+			if (frontend == null) return sb.ToString();
+			List<GuiView> stack = Stack(frontend);
+			List<string> names = stack.ConvertAll(v => v.name + (v.IsVisible ? "" : " (hidden)"));
+			sb.AppendLine("views: " + (names.Count == 0 ? "(none)" : string.Join(" > ", names)));
+			GuiView top = frontend.TopView;
+			if (top == null) return sb.ToString();
+			foreach (GuiBehaviour node in top.GetComponentsInChildren<GuiBehaviour>(false)) {
+				if (node == top || !(node is GuiControl || node is GuiText)) continue;
+				sb.Append("  ").Append(PathOf(node, frontend.transform)).Append("  ").Append(node.GetType().Name);
+				string text = node is GuiText ? ((GuiText)node).Text : null;
+				if (!string.IsNullOrEmpty(text)) sb.Append("  \"").Append(text).Append('"');
+				if (node is GuiToggle) sb.Append(((GuiToggle)node).Value ? "  on" : "  off");
+				if (node is GuiSlider) sb.Append("  ").Append(((GuiSlider)node).Value.ToString("0.##", CultureInfo.InvariantCulture));
+				if (!node.IsEnabled) sb.Append("  (disabled)");
+				sb.AppendLine();
+			}
+			return sb.ToString();
+		}
+
+		/// <summary>The frontend's stack, bottom first.</summary>
+		public static List<GuiView> Stack(GuiFrontend frontend) {
+			FieldInfo field = typeof(GuiFrontend).GetField("m_Stack", BindingFlags.Instance | BindingFlags.NonPublic);
+			return new List<GuiView>((List<GuiView>)field.GetValue(frontend));
+		}
+
+		static string PathOf(Component node, Transform root) {
+			string path = node.name;
+			for (Transform t = node.transform.parent; t != null && t != root; t = t.parent) path = t.name + "/" + path;
+			return path;
+		}
+	}
+}
