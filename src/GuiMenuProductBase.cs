@@ -302,6 +302,12 @@ public abstract class GuiMenuProductBase : GuiMenu, IGuiListDataProvider
 
     protected abstract void UpdateCategoryBadges();
 
+    // The ProductChanged event hands on the category alone.
+    void OnProductChanged(E_ProductType cat)
+    {
+        OnProductChanged(cat, true);
+    }
+
     /// <summary>
     /// Only models have sub-categories, so other types get an empty filter list and the category
     /// scroller shows no entries. The page is always refiltered to "All".

@@ -158,6 +158,7 @@ namespace UnityEngine {
 		static readonly HashSet<KeyCode> s_Keys = new HashSet<KeyCode>(), s_KeysDown = new HashSet<KeyCode>(), s_KeysUp = new HashSet<KeyCode>();
 		static readonly Dictionary<string, float> s_Axes = new Dictionary<string, float>();
 		static Vector3 s_LastMouse;
+		static Input() { EndFrame(); }
 
 		public static Vector3 mousePosition { get; private set; }
 		public static bool GetMouseButton(int button) { return s_Button[button]; }
@@ -199,6 +200,7 @@ namespace UnityEngine {
 			s_LastMouse = mousePosition;
 			s_Axes["Mouse X"] = s_Axes["MouseX"] = 0f;
 			s_Axes["Mouse Y"] = s_Axes["MouseY"] = 0f;
+			s_Axes["Mouse ScrollWheel"] = 0f;
 		}
 		internal static void Reset() {
 			for (int i = 0; i < 3; i++) { s_Button[i] = s_Down[i] = s_Up[i] = false; }
@@ -206,6 +208,10 @@ namespace UnityEngine {
 			mousePosition = Vector3.zero; s_LastMouse = Vector3.zero;
 			EndFrame();
 		}
+	}
+
+	public class UnityException : Exception {
+		public UnityException(string message) : base(message) { }
 	}
 
 	public enum LogType { Error, Assert, Warning, Log, Exception }
