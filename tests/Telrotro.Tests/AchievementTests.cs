@@ -1,8 +1,12 @@
 using System.Collections.Generic;
+using DeltaDNA;
 using UnityEngine;
 using Xunit;
 
 namespace Telrotro.Tests {
+	public class AchievementTestFrontend : GuiFrontend {
+	}
+
 	// Sign-in, achievements, analytics and the tweened label, through the plugin stand-ins.
 	public class AchievementTests : EngineTest {
 		[Fact]
@@ -13,6 +17,40 @@ namespace Telrotro.Tests {
 			Assert.Empty(answers);
 			EngineLoop.StepFrames(2);
 			Assert.Equal(new[] { false }, answers);
+		}
+
+		[Fact]
+		public void CompletedAchievementIsSavedAndItsPopupShown() {
+			AchievementTestFrontend gui = new GameObject("Gui").AddComponent<AchievementTestFrontend>();
+			GuiLayout.Build(gui, "Popup | GuiViewPopUpAchievement,GuiBehaviourAnimation | 400 300 400 200\nPopup/Caption | GuiText | 400 300 400 50");
+			GuiViewPopUpAchievement popup = gui.PushView<GuiViewPopUpAchievement>();
+			EngineLoop.Step();
+			Assert.False(popup.IsVisible);
+
+			GameAchievements.Instance.ReportAchievement(E_AchievementID.SharePhoto, 120f, gui);
+			Assert.True(popup.IsVisible);
+			Assert.Equal(5503, popup.Caption.TextID);
+			EngineLoop.StepFrames(90);
+			Assert.False(popup.IsVisible);
+
+			// A new instance reads the progress back from the save, clamped to 100 percent.
+			Object.DestroyImmediate(GameAchievements.Instance);
+			Assert.Equal(100f, GameAchievements.Instance.GetAchievementProgress(E_AchievementID.SharePhoto));
+			Assert.True(GameAchievements.Instance.IsAchievementUnlocked(E_AchievementID.SharePhoto));
+			Assert.False(GameAchievements.Instance.IsAchievementUnlocked(E_AchievementID.CreatePhoto));
+		}
+
+		[Fact]
+		public void AnalyticsEventsAreBuiltWithTheirParameters() {
+			Analytics.Init();
+			Analytics.ReportAskForReview(RateResult.DontAsk);
+
+			List<SDK.RecordedEvent> events = Singleton<SDK>.Instance.Events;
+			Assert.Equal(new[] { "newPlayer", "askForReview" }, events.ConvertAll(e => e.Name));
+			Assert.Equal(GameSettings.CountryCode, events[0].Params["userCountry"]);
+			Assert.Equal(RateResult.DontAsk, events[1].Params["askForReviewStatus"]);
+			Assert.Equal(0, events[1].Params["timeSinceFirstRun"]);
+			Assert.True(events[1].Params.ContainsKey("userLevel"));
 		}
 
 		[Fact]

@@ -84,5 +84,16 @@ namespace Telrotro.Tests {
 			Assert.False(fetch.IsSuccess);
 			Assert.Equal(Cloud.E_HttpResultCode.None, fetch.ResultCode);
 		}
+
+		[Fact]
+		public void UnrecordedPurchaseIsForbidden() {
+			// The billing stand-in recorded no purchase; analytics started as Hub.InitPlugins does.
+			Analytics.Init();
+			MFGooglePlayBillingTransactionV3 native = new MFGooglePlayBillingTransactionV3 { OrderId = "GPA.1", ProductId = "com.example.telrotro.model_freightwagon", Receipt = "{\"productId\": \"com.example.telrotro.model_freightwagon\"}", Signature = "sig" };
+			CloudAction.Products.FetchProductLinks fetch = new CloudAction.Products.FetchProductLinks(new IAPShopGooglePlay.GooglePlayTransaction(native), "device", new Analytics.TransactionEvent());
+			Send(fetch);
+			Assert.False(fetch.IsSuccess);
+			Assert.Equal(Cloud.E_HttpResultCode.Forbidden, fetch.ResultCode);
+		}
 	}
 }

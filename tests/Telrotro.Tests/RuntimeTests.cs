@@ -46,5 +46,30 @@ namespace Telrotro.Tests {
 			Assert.Equal("09.03.2015, 14.05", new System.DateTime(2015, 3, 9, 14, 5, 0).ToShortString(true, GeoRegion.Europe));
 			Assert.Equal("Gestern", CloudDateTime.Today.AddDays(-1).ToDaysString());
 		}
+
+		[Fact]
+		public void GameSaveKeepsSettingsAndSlotsEncrypted() {
+			GameSave.MusicEnabled = false; GameSave.VolumeSound = 0.25f;
+			GameSave.SaveModel("Kit", 2, "{\"a\":1}");
+			Application.ResetDataPath();
+			Assert.False(GameSave.MusicEnabled);
+			Assert.Equal(0.25f, GameSave.VolumeSound);
+			Assert.False(PlayerPrefs.HasKey("MusicEnabled"));
+			GameSave.GetModelSavesInfo("Kit", out int current, out int count);
+			Assert.Equal(2, current); Assert.Equal(3, count);
+			Assert.Equal("{\"a\":1}", GameSave.LoadModel("Kit"));
+		}
+
+		[Fact]
+		public void OptionsLoadFromAndSaveToGameSave() {
+			GameSave.VolumeMusic = 0.5f;
+			GameObject go = new GameObject("Options");
+			Options options = go.AddComponent<Options>();
+			Assert.Equal(0.5f, options.VolumeMusic);
+			options.VolumeSound = 0.7f; options.EnableSound = false;
+			Object.DestroyImmediate(go);
+			Assert.False(GameSave.SoundEnabled);
+			Assert.Equal(0.7f, GameSave.VolumeSound);
+		}
 	}
 }
