@@ -1,6 +1,6 @@
 // Stand-in for HOTween v1's TweenVar (Holoville.HOTween): a float eased from a start to an end value over a duration,
-// driven by hand; written from the game's callers. Update takes the time elapsed since the start (not a frame's time)
-// and returns the value at it.
+// driven by hand; written from the game's callers. Its one caller (GuiMenuGameMode) hands Update each frame's time
+// and loops until elapsed reaches the duration, so Update adds the time given and returns the value there.
 namespace Holoville.HOTween {
 	public class TweenVar {
 		readonly float m_Start;
@@ -20,7 +20,8 @@ namespace Holoville.HOTween {
 			value = startValue;
 		}
 
-		public float Update(float elapsed) {
+		public float Update(float deltaTime) {
+			float elapsed = this.elapsed + deltaTime;
 			this.elapsed = elapsed < 0f ? 0f : (elapsed > duration ? duration : elapsed);
 			value = Ease.Apply(m_EaseType, this.elapsed, m_Start, m_End - m_Start, duration);
 			return value;

@@ -4,6 +4,7 @@ using UnityEngine;
 using Xunit;
 
 namespace Telrotro.Tests {
+	// A frontend that holds the achievement popup.
 	public class AchievementTestFrontend : GuiFrontend {
 	}
 
