@@ -70,9 +70,8 @@ public class GuiCanvas : MonoBehaviour
 		{
 			Rect previous = new Rect(0, 0, m_LastSize.x, m_LastSize.y);
 			Rect current = new Rect(0, 0, size.x, size.y);
-			bool first = m_LastSize == Vector2.zero;
 			m_LastSize = size;
-			if (!first && LayoutChanged != null)
+			if (LayoutChanged != null)
 				LayoutChanged(ref previous, ref current);
 		}
 	}

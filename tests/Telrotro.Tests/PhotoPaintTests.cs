@@ -169,10 +169,6 @@ namespace Telrotro.Tests {
 				"Stickers/Gizmo/button_Down | GuiButton\nStickers/Gizmo/toggle_PassThrough | GuiToggle\nStickers/Gizmo/toggle_Twins | GuiToggle\n" +
 				"Stickers/Gizmo/toggle_Mirror | GuiToggle");
 			gui.PushView("Stickers");
-			// The gizmo learns its size from a layout change: the screen turns and back.
-			Screen.width = 1281;
-			EngineLoop.Step();
-			Screen.width = 1280;
 			EngineLoop.Step();
 			GuiStickerGizmo gizmo = gui.GetComponentInChildren<GuiStickerGizmo>();
 			gizmo.Boundaries = new Rect(0, 0, 1280, 800);
