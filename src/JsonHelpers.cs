@@ -10,8 +10,7 @@ using UnityEngine;
 public static class JsonHelpers
 {
 	/// <summary>
-	/// Must run before JsonMapper.ToJson meets these types. It registers exporters only, so reading
-	/// these shapes back is not covered.
+	/// Must run before JsonMapper.ToJson meets these types. The enums are read back from their names.
 	/// </summary>
 	public static void Register()
 	{
@@ -20,6 +19,9 @@ public static class JsonHelpers
 		JsonMapper.RegisterExporter<E_Difficulty>( ExportEnum<E_Difficulty> );
 		JsonMapper.RegisterExporter<E_ProductType>( ExportEnum<E_ProductType> );
 		JsonMapper.RegisterExporter<E_CameraAlign>( ExportEnum<E_CameraAlign> );
+		JsonMapper.RegisterImporter<string, E_Difficulty>( ImportEnum<E_Difficulty> );
+		JsonMapper.RegisterImporter<string, E_ProductType>( ImportEnum<E_ProductType> );
+		JsonMapper.RegisterImporter<string, E_CameraAlign>( ImportEnum<E_CameraAlign> );
 	}
 
 	#region Custom exporting methods.	
@@ -53,8 +55,8 @@ public static class JsonHelpers
 	}
 	
 	/// <summary>
-	/// The struct constraint cannot require an enum, hence the runtime check. The member name is
-	/// written as a string instead of its number.
+	/// The struct constraint cannot require an enum, hence the runtime check. The member name (for
+	/// combined flags, the names joined by commas) is written as a string instead of its number.
 	/// </summary>
 	private static void ExportEnum<T>( T someEnum, JsonWriter writer ) where T : struct
 	{
@@ -62,7 +64,12 @@ public static class JsonHelpers
 		
 		if( !enumType.IsEnum )
 			throw new System.Exception( "Type given must be an Enum" );
-		writer.Write( System.Enum.GetName( enumType, someEnum ) );
+		writer.Write( someEnum.ToString() );
+	}
+
+	private static T ImportEnum<T>( string name ) where T : struct
+	{
+		return (T)System.Enum.Parse( typeof( T ), name );
 	}
 
 	#endregion
