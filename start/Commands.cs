@@ -25,8 +25,10 @@ namespace TelrotroStart {
 
 		/// <summary>Runs one typed command; false ends the start.</summary>
 		public static bool Run(string line, TextWriter output) {
+			int comment = line.IndexOf('#');
+			if (comment >= 0) line = line.Substring(0, comment);
 			string[] words = line.Trim().Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
-			if (words.Length == 0 || words[0].StartsWith("#")) return true;
+			if (words.Length == 0) return true;
 			try {
 				switch (words[0]) {
 					case "quit":
@@ -81,11 +83,12 @@ namespace TelrotroStart {
 		public static string Tap(string path) {
 			GuiBehaviour widget = Find(path);
 			Vector2 centre = widget.GuiTransform.ScreenPosition.center;
+			string shown = widget.gameObject.activeInHierarchy ? "" : " (not shown)";
 			Press(centre);
 			Frame();
 			Release(centre);
 			Frame();
-			return "tap " + path + " at " + Point(centre) + (widget.gameObject.activeInHierarchy ? "" : " (not shown)");
+			return "tap " + path + " at " + Point(centre) + shown;
 		}
 
 		/// <summary>
@@ -162,7 +165,7 @@ namespace TelrotroStart {
 				if (node == top || !(node is GuiControl || node is GuiText)) continue;
 				sb.Append("  ").Append(PathOf(node, frontend.transform)).Append("  ").Append(node.GetType().Name);
 				string text = node is GuiText ? ((GuiText)node).Text : null;
-				if (!string.IsNullOrEmpty(text)) sb.Append("  \"").Append(text).Append('"');
+				if (!string.IsNullOrEmpty(text)) sb.Append("  \"").Append(text.Replace("\n", "\\n")).Append('"');
 				if (node is GuiToggle) sb.Append(((GuiToggle)node).Value ? "  on" : "  off");
 				if (node is GuiSlider) sb.Append("  ").Append(((GuiSlider)node).Value.ToString("0.##", CultureInfo.InvariantCulture));
 				if (!node.IsEnabled) sb.Append("  (disabled)");

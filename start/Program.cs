@@ -14,6 +14,9 @@ namespace TelrotroStart {
 			try {
 				Scenes.Register();
 				EngineLoop.LoadScene("hub");
+				// The player's first frame, then the application has the focus (as a device gives it at launch).
+				Commands.Frame();
+				EngineLoop.SendFocus(true);
 				Console.WriteLine("Telrotro start: type commands (tap PATH, drag PATH DX DY, key escape, wait N, show, quit).");
 				using (CommandReader input = new CommandReader(Console.In)) {
 					while (!EngineLoop.QuitRequested) {
