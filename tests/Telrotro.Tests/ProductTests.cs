@@ -28,6 +28,9 @@ namespace Telrotro.Tests {
 			Analytics.Init();
 			// As after a visit to the workbench (Game.Awake): the index is cached with the enums' names.
 			JsonHelpers.Register();
+			// The store is set up once a process: start it anew, as a new run of the game does.
+			typeof(IAP).GetProperty("IsReady").SetValue(null, false);
+			typeof(Shop).GetField("m_InitInProgress", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 			// Shop keeps the owned products of the save it started with: start it on this test's save.
 			typeof(Shop).GetMethod("FillOwnedProducts", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { GameSave.IAPTransactions });
 		}
@@ -76,7 +79,7 @@ namespace Telrotro.Tests {
 		static void RestoreRecordedPurchase() {
 			LoadIndexAndOpenShop();
 			Shop.RestorePurchases();
-			Assert.True(EngineLoop.RunUntil(() => GameSave.IAPTransactions.Length == 1, 20f));
+			Assert.True(EngineLoop.RunUntil(() => GameSave.IAPTransactions.Any(txn => txn.ProductId == FreightWagon), 20f));
 		}
 
 		[Fact]
