@@ -4,7 +4,7 @@ using UnityEngine;
 /// <summary>
 /// A list of items from an IGuiListDataProvider. Its first child node is the item renderer (the
 /// template, kept hidden); the list makes copies of it named "ItemRenderer0", "ItemRenderer1"... for
-/// the rows that fit in its rectangle, lays them out one after another (down, or to the right when
+/// the rows that reach into its rectangle, lays them out one after another (down, or to the right when
 /// m_Horizontal) and has the provider fill each with UpdateRenderer (Invalidate refills them all). A tap on a row selects it
 /// (ItemChanged when the selection changes) and raises ItemReleased; the touch that starts on a row
 /// raises ItemPressed. Setting Selection from code raises nothing.
@@ -192,20 +192,22 @@ public class GuiCoreList : GuiWidget
 			return;
 
 		int count = ItemsCount;
-		int slots = Mathf.Min(count, Capacity);
-		while (m_Renderers.Count < slots)
+		int first = FirstVisible;
+		// Only the rows that reach into the rectangle are made and filled: a row is filled as it
+		// comes into view.
+		int end = ItemLength > 0 ? Mathf.Min(count, Mathf.CeilToInt(ScrollOffset + ListLength / ItemLength - 0.01f)) : count;
+		while (m_Renderers.Count < end - first)
 			CreateRenderer(template);
 
 		bool fillAll = m_Invalid;
 		m_Invalid = false;
-		int first = FirstVisible;
 
 		int rows = m_Renderers.Count;
 		for (int index = first; index < first + rows; index++)
 		{
 			int k = index % rows;
 			GuiBehaviour renderer = m_Renderers[k];
-			if (index < count)
+			if (index < end)
 			{
 				renderer.GuiTransform.LocalPosition = GetItemLocalPosition(index);
 				if (!fillAll && m_Indices[k] == index && renderer.IsVisible)

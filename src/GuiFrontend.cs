@@ -394,6 +394,10 @@ public abstract class GuiFrontend : MonoBehaviour
 		{
 			m_Capture = HitTest(point);
 		}
+		// A control hidden while it holds the touch hands the rest of it to the nearest shown
+		// control above it (a list row emptied during a drag out of the list).
+		while (m_Capture != null && !m_Capture.IsVisible)
+			m_Capture = ParentControl(m_Capture);
 		if (m_Capture == null)
 			return;
 

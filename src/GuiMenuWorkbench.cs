@@ -633,9 +633,9 @@ public class GuiMenuWorkbench : GuiMenuCommon
 		m_ButtonResetZoom.IsVisible = !chooseModelShown;
 		m_ButtonBoxView.IsVisible = showCeleb;
 
-		// From here on chooseModelShown also means "tutorial has not reached PaintShop", which
-		// keeps the assembly manual hidden during that early tutorial stretch.
-		if(tutorial.inProgress && tutorial.progress < Tutorial.E_Progress.PaintShop)
+		// From here on chooseModelShown also means "tutorial has not reached OpenManual", which
+		// keeps the assembly manual hidden until the tutorial asks the player to open it.
+		if(tutorial.inProgress && tutorial.progress < Tutorial.E_Progress.OpenManual)
 			chooseModelShown = true;
 
 		m_ButtonCloseInventory.IsEnabled = tutorial.finished || tutorial.progress > Tutorial.E_Progress.Wait_AssembleWithCursor;

@@ -23,6 +23,8 @@ namespace TelrotroStart {
 			for (int i = 0; i < n && !EngineLoop.QuitRequested; i++) Frame();
 		}
 
+		public const string Usage = "tap PATH, drag PATH DX DY [right], scroll N, key escape, wait N, show, quit";
+
 		/// <summary>Runs one typed command; false ends the start.</summary>
 		public static bool Run(string line, TextWriter output) {
 			int comment = line.IndexOf('#');
@@ -42,8 +44,14 @@ namespace TelrotroStart {
 						output.WriteLine(Tap(Join(words, 1, words.Length)));
 						break;
 					case "drag":
-						Need(words, 4, "drag PATH DX DY");
-						output.WriteLine(Drag(Join(words, 1, words.Length - 2), Float(words[words.Length - 2]), Float(words[words.Length - 1])));
+						Need(words, 4, "drag PATH DX DY [right]");
+						int button = words[words.Length - 1] == "right" ? 1 : 0;
+						int last = words.Length - 1 - button;
+						output.WriteLine(Drag(Join(words, 1, last - 1), Float(words[last - 1]), Float(words[last]), button));
+						break;
+					case "scroll":
+						Need(words, 2, "scroll N");
+						output.WriteLine(Scroll(Float(words[1])));
 						break;
 					case "key":
 						Need(words, 2, "key escape");
@@ -53,7 +61,7 @@ namespace TelrotroStart {
 						output.Write(Show());
 						break;
 					default:
-						output.WriteLine("unknown command: " + words[0] + " (tap PATH, drag PATH DX DY, key escape, wait N, show, quit)");
+						output.WriteLine("unknown command: " + words[0] + " (" + Usage + ")");
 						break;
 				}
 			} catch (ArgumentException e) {
@@ -78,12 +86,12 @@ namespace TelrotroStart {
 		// THE HAND
 
 		/// <summary>
-		/// Presses in one frame and releases in the next at the centre of the widget's screen rectangle.
+		/// Presses in one frame and releases in the next at the centre of the widget's screen rectangle (or at the
+		/// point, see At).
 		/// </summary>
 		public static string Tap(string path) {
-			GuiBehaviour widget = Find(path);
-			Vector2 centre = widget.GuiTransform.ScreenPosition.center;
-			string shown = widget.gameObject.activeInHierarchy ? "" : " (not shown)";
+			Component target = At(path, out Vector2 centre);
+			string shown = target == null || target.gameObject.activeInHierarchy ? "" : " (not shown)";
 			Press(centre);
 			Frame();
 			Release(centre);
@@ -92,22 +100,50 @@ namespace TelrotroStart {
 		}
 
 		/// <summary>
-		/// Presses at the centre of the widget, moves by (dx, dy) screen pixels (y down) over a few frames, releases.
+		/// Presses at the centre of the widget (or at the point), moves by (dx, dy) screen pixels (y down) over a few
+		/// frames, releases; with the right mouse button (button 1) where asked.
 		/// </summary>
-		public static string Drag(string path, float dx, float dy) {
-			GuiBehaviour widget = Find(path);
-			Vector2 start = widget.GuiTransform.ScreenPosition.center;
-			const int steps = 6;
-			Press(start);
+		public static string Drag(string path, float dx, float dy, int button = 0) {
+			At(path, out Vector2 start);
+			// A finger's pace: about 20 pixels a frame.
+			int steps = Mathf.Max(6, Mathf.CeilToInt(new Vector2(dx, dy).magnitude / 20f));
+			Press(start, button);
 			Frame();
 			for (int i = 1; i <= steps; i++) {
 				Move(start + new Vector2(dx, dy) * ((float)i / steps));
 				Frame();
 			}
+			// The finger rests a moment before it lifts.
+			Frames(3);
 			Vector2 end = start + new Vector2(dx, dy);
-			Release(end);
+			Release(end, button);
 			Frame();
-			return "drag " + path + " from " + Point(start) + " to " + Point(end);
+			return "drag " + path + " from " + Point(start) + " to " + Point(end) + (button == 1 ? " (right button)" : "");
+		}
+
+		/// <summary>Turns the mouse wheel by N notches (a tenth each on the wheel's axis) in one frame, up for N above 0.</summary>
+		public static string Scroll(float notches) {
+			Input.SetAxis("Mouse ScrollWheel", notches * 0.1f);
+			Frame();
+			Input.SetAxis("Mouse ScrollWheel", 0f);
+			Frame();
+			return "scroll " + notches.ToString(CultureInfo.InvariantCulture);
+		}
+
+		/// <summary>
+		/// The screen point of PATH: the centre of a widget's rectangle below the GUI frontend, or a point "X,Y" of the
+		/// screen (y down) for what is drawn but is no widget (the manual book, the model).
+		/// </summary>
+		static Component At(string path, out Vector2 point) {
+			string[] xy = path.Split(',');
+			if (xy.Length == 2 && float.TryParse(xy[0], NumberStyles.Float, CultureInfo.InvariantCulture, out float x)
+				&& float.TryParse(xy[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float y)) {
+				point = new Vector2(x, y);
+				return null;
+			}
+			GuiBehaviour widget = Find(path);
+			point = widget.GuiTransform.ScreenPosition.center;
+			return widget;
 		}
 
 		/// <summary>Presses a key in one frame and releases it in the next (Escape acts on the release).</summary>
@@ -122,8 +158,9 @@ namespace TelrotroStart {
 
 		// Screen points here have y down, as the layouts give them; the engine's input has y up.
 		static void Move(Vector2 p) { Input.SetMousePosition(new Vector3(p.x, Screen.height - p.y, 0f)); }
-		static void Press(Vector2 p) { Move(p); Input.SetMouseButton(0, true); }
-		static void Release(Vector2 p) { Move(p); Input.SetMouseButton(0, false); }
+		// The pointer comes to the point first, in a frame of its own, so that the press itself moves nothing.
+		static void Press(Vector2 p, int button = 0) { Move(p); Frame(); Input.SetMouseButton(button, true); }
+		static void Release(Vector2 p, int button = 0) { Move(p); Input.SetMouseButton(button, false); }
 
 		static string Point(Vector2 p) {
 			return "(" + p.x.ToString("0", CultureInfo.InvariantCulture) + ", " + p.y.ToString("0", CultureInfo.InvariantCulture) + ")";

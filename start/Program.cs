@@ -17,7 +17,7 @@ namespace TelrotroStart {
 				// The player's first frame, then the application has the focus (as a device gives it at launch).
 				Commands.Frame();
 				EngineLoop.SendFocus(true);
-				Console.WriteLine("Telrotro start: type commands (tap PATH, drag PATH DX DY, key escape, wait N, show, quit).");
+				Console.WriteLine("Telrotro start: type commands (" + Commands.Usage + ").");
 				using (CommandReader input = new CommandReader(Console.In)) {
 					while (!EngineLoop.QuitRequested) {
 						string line = input.Poll();

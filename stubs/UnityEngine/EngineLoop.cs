@@ -40,8 +40,11 @@ namespace UnityEngine {
 
 		/// <summary>Destroys every object and forgets the scenes, the time and the pending work (for tests).</summary>
 		public static void Reset() {
-			foreach (GameObject go in SceneObjects()) if (go.transform.parent == null) DestroyNow(go);
-			foreach (ScriptableObject so in ScriptableObject.s_Live.ToArray()) DestroyNow(so);
+			// Twice: an OnDestroy may create an object (a singleton's Instance), which goes too.
+			for (int pass = 0; pass < 2; pass++) {
+				foreach (GameObject go in SceneObjects()) if (go.transform.parent == null) DestroyNow(go);
+				foreach (ScriptableObject so in ScriptableObject.s_Live.ToArray()) DestroyNow(so);
+			}
 			s_Objects.Clear(); s_Enabled.Clear(); s_Coroutines.Clear(); s_Destroy.Clear();
 			s_Scenes.Clear(); s_SceneOrder.Clear(); s_PendingLevel = null; s_PendingOp = null;
 			Errors.Clear(); FrameCount = 0; QuitRequested = false;
@@ -170,8 +173,9 @@ namespace UnityEngine {
 		}
 		static void DestroyTree(GameObject go, bool detach) {
 			if (go.m_Destroyed) return;
-			foreach (Transform ch in go.transform.Children()) DestroyTree(ch.gameObject, false);
+			// The parent's components before its children's: a parent's OnDestroy still finds its children.
 			foreach (Component c in go.m_Components.ToArray()) if (!(c is Transform)) DestroyComponent(c);
+			foreach (Transform ch in go.transform.Children()) DestroyTree(ch.gameObject, false);
 			go.m_Destroyed = true;
 			go.transform.m_Destroyed = true;
 			if (detach) go.transform.SetParentRaw(null);

@@ -8,10 +8,11 @@ namespace Telrotro.Tests {
 		protected readonly string DataFolder;
 
 		protected EngineTest() {
+			// What is left of the test before saves itself (the tutorial's progress...) into its own folder first.
+			EngineLoop.Reset();
 			DataFolder = Path.Combine(Path.GetTempPath(), "telrotro-test-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(DataFolder);
 			Environment.SetEnvironmentVariable("TELROTRO_DATA", DataFolder);
-			EngineLoop.Reset();
 			Application.ResetDataPath();
 		}
 

@@ -95,7 +95,7 @@ namespace Telrotro.Tests {
 			list.ItemChanged += (w, prev, curr) => changes.Add(prev + ">" + curr);
 			list.ItemReleased += (l, renderer, index) => changes.Add("released " + renderer.name + " " + index);
 			list.DataProvider = this;
-			Assert.Equal(new[] { 0, 1, 2, 3 }, m_Filled);
+			Assert.Equal(new[] { 0, 1, 2 }, m_Filled);
 
 			Tap(100, 150);
 			Assert.Equal(new[] { "-1>1", "released ItemRenderer1 1" }, changes);
@@ -113,7 +113,7 @@ namespace Telrotro.Tests {
 			Input.SetMouseButton(0, false);
 			EngineLoop.Step();
 			Assert.Equal(2, list.ScrollPosition, 3);
-			Assert.Equal(new[] { 4, 5 }, m_Filled);
+			Assert.Equal(new[] { 3, 4 }, m_Filled);
 			Assert.Equal(1, list.Selection);
 		}
 

@@ -1,3 +1,6 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
 using TelrotroStart;
 using UnityEngine;
 using Xunit;
@@ -19,6 +22,29 @@ namespace Telrotro.Tests {
 			Commands.Tap("Screen_Hub/BottomGroup/button_Store");
 
 			Assert.Equal("Screen_Shop", Commands.Frontend.TopView.name);
+		}
+
+		// A first run as the README's walk-through plays it, up to the hub: its typed commands take the player through the
+		// whole tutorial, and the tutorial's end leaves the hub on its menu.
+		[Fact]
+		public void TheReadmesFirstRunTakesThePlayerThroughTheTutorialToTheHubsMenu() {
+			Commands.FrameSleep = 0;
+			Scenes.Register();
+			EngineLoop.LoadScene("hub");
+			StringWriter output = new StringWriter();
+			foreach (string line in ReadmeFirstRun()) Commands.Run(line, output);
+
+			Assert.DoesNotContain("no widget", output.ToString());
+			Assert.True(Tutorial.Instance.finished);
+			Assert.Equal("Screen_Hub", Commands.Frontend.TopView.name);
+		}
+
+		// The README's first walk-through block, from the start's command line to the blank line that ends it.
+		static IEnumerable<string> ReadmeFirstRun() {
+			string dir = AppContext.BaseDirectory;
+			while (!File.Exists(Path.Combine(dir, "README.md"))) dir = Path.GetDirectoryName(dir);
+			string[] lines = File.ReadAllLines(Path.Combine(dir, "README.md"));
+			for (int i = Array.FindIndex(lines, l => l.Contains("$ TELROTRO_DATA=")) + 1; lines[i].Length > 0; i++) yield return lines[i];
 		}
 	}
 }
