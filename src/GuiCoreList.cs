@@ -85,7 +85,21 @@ public class GuiCoreList : GuiWidget
 
 	public int LastVisible
 	{
-		get { return Mathf.Min(ItemsCount, FirstVisible + Capacity) - 1; }
+		get { return EndVisible - 1; }
+	}
+
+	/// <summary>
+	/// One past the last item whose row reaches into the list's rectangle.
+	/// </summary>
+	private int EndVisible
+	{
+		get
+		{
+			float item = ItemLength;
+			if (item <= 0)
+				return ItemsCount;
+			return Mathf.Min(ItemsCount, Mathf.CeilToInt(ScrollOffset + ListLength / item - 0.01f));
+		}
 	}
 
 	public bool IsHorizontal
@@ -138,20 +152,6 @@ public class GuiCoreList : GuiWidget
 	}
 
 	/// <summary>
-	/// Number of rows needed to cover the list's rectangle while it scrolls.
-	/// </summary>
-	private int Capacity
-	{
-		get
-		{
-			float item = ItemLength;
-			if (item <= 0)
-				return ItemsCount;
-			return Mathf.CeilToInt(ListLength / item) + 1;
-		}
-	}
-
-	/// <summary>
 	/// Refills every visible row from the data provider.
 	/// </summary>
 	public void Invalidate()
@@ -191,11 +191,10 @@ public class GuiCoreList : GuiWidget
 		if (template == null)
 			return;
 
-		int count = ItemsCount;
 		int first = FirstVisible;
 		// Only the rows that reach into the rectangle are made and filled: a row is filled as it
 		// comes into view.
-		int end = ItemLength > 0 ? Mathf.Min(count, Mathf.CeilToInt(ScrollOffset + ListLength / ItemLength - 0.01f)) : count;
+		int end = EndVisible;
 		while (m_Renderers.Count < end - first)
 			CreateRenderer(template);
 
