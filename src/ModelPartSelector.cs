@@ -119,18 +119,19 @@ public class ModelPartSelector : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The target material takes the shine's colour for a moment and gets its own back.
+	/// The target material takes the shine's colour (white without one, as for the animated parts'
+	/// highlight) for a moment and gets its own back.
 	/// </summary>
 	public void ShineOnMaterial(Material target, Material shine)
 	{
 		StopAllEffects();
 
-		if (target == null || shine == null || !gameObject.activeInHierarchy)
+		if (target == null || !gameObject.activeInHierarchy)
 			return;
 
 		m_ShineTarget = target;
 		m_ShineOriginalColor = target.color;
-		m_Shine = StartCoroutine(_Shine(shine.color));
+		m_Shine = StartCoroutine(_Shine(shine != null ? shine.color : Color.white));
 	}
 
 	public void StopAllEffects()

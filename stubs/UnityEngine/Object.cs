@@ -159,7 +159,9 @@ namespace UnityEngine {
 				return nl;
 			}
 			if (t.IsValueType && t.Namespace == "UnityEngine") return v;
-			object copy = t.IsValueType ? v : Activator.CreateInstance(t, true);
+			// A class with no parameterless constructor (e.g. one whose only constructor takes arguments) is made without one.
+			object copy = t.IsValueType ? v : t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes) != null
+				? Activator.CreateInstance(t, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
 			for (Type bt = t; bt != null && bt != typeof(object); bt = bt.BaseType) {
 				foreach (FieldInfo f in bt.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
 					if (f.IsNotSerialized || f.IsStatic) continue;

@@ -138,6 +138,14 @@ namespace Telrotro.Tests {
 			}
 			Assert.Equal("model_freightWagon", downloaded.packageName);
 			Assert.True(Pil.IsInCache(Info(FreightWagon)));
+
+			// Opened from the hub as the collection opens a kit: the workbench loads it from the cache into its box.
+			GameSave.TutorialProgress = Tutorial.E_Progress.End.ToString();
+			TelrotroStart.Scenes.Register();
+			EngineLoop.LoadScene("hub");
+			Assert.True(Hub.Instance.OpenWorkbenchWithModel(downloaded));
+			Assert.True(EngineLoop.RunUntil(() => Game.Instance != null && Game.Instance.Model != null && Game.Instance.Model.Box.isShown && !Game.LoadInProgress, 20f));
+			Assert.Equal("model_freightWagon", GameSave.CurrentModel);
 		}
 
 		[Fact]

@@ -1,5 +1,8 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Reflection;
+using TelrotroStart;
 using UnityEngine;
 using Xunit;
 
@@ -126,19 +129,25 @@ namespace Telrotro.Tests {
 			EngineLoop.StepFrames(10);
 		}
 
+		// A device's offset of a dragged part from the finger (DragGroup's).
+		static Vector3 FingerShift {
+			get {
+				float w = UnityEngine.Screen.width, h = UnityEngine.Screen.height;
+				return new Vector3(-Mathf.Max(w, h) * 0.05f, Mathf.Min(w, h) * 0.1f);
+			}
+		}
+
 		// Drags the wheel through the part input from aside onto its place (followed on the screen
 		// while the camera frames the drag, the last steps slow enough to snap) and drops it.
 		void DragWheel() {
 			Camera camera = m_Camera.WorldCamera;
 			// The inventory borrows the camera's light before any drag; the occlusion render needs it.
 			m_Camera.BorrowLightFromMainCameraToTextureCamera(false);
-			float w = UnityEngine.Screen.width, h = UnityEngine.Screen.height;
-			Vector3 fingerShift = new Vector3(-Mathf.Max(w, h) * 0.05f, Mathf.Min(w, h) * 0.1f);
-			Vector3 pos = camera.WorldToScreenPoint(m_Wheel.Group.bounds.center) - fingerShift + new Vector3(-150, -80);
+			Vector3 pos = camera.WorldToScreenPoint(m_Wheel.Group.bounds.center) - FingerShift + new Vector3(-150, -80);
 			Press(pos);
 			Assert.True(Player.Instance.partInputController.BeginDrag(m_Wheel.Group, pos));
 			for (int i = 0; i < 60 && !Player.Instance.BlackBoard.DragGroup.IsSnapped; i++) {
-				Vector3 step = camera.WorldToScreenPoint(m_Wheel.Group.bounds.center) - fingerShift - pos;
+				Vector3 step = camera.WorldToScreenPoint(m_Wheel.Group.bounds.center) - FingerShift - pos;
 				pos += step.magnitude > 20 ? step.normalized * 20 : step + new Vector3(i % 2 == 0 ? 1 : -1, 0);
 				Input.SetMousePosition(pos);
 				EngineLoop.Step();
@@ -253,6 +262,57 @@ namespace Telrotro.Tests {
 			Assert.Equal(Tutorial.E_Progress.StartAssembly, Tutorial.Instance.progress);
 			// The tutorial kit's first part is left for the player to drag.
 			Assert.True(m_Model.WorkGroup.empty);
+		}
+
+		// The kit the cloud server stand-in serves, as Game's model in the workbench the start builds, run through the GUI:
+		// its multi-part's two wheelsets are one inventory entry, and dropped at the second one's place that one goes on;
+		// the body brings the tap part's couplings; on the finished model the game mode's buttons highlight the animated
+		// door, which a tap then opens, and cut the roof away.
+		[Fact]
+		public void TheServedKitsMultiPartTapPartAnimationAndCrossSectionRunThroughTheGui() {
+			GameSave.TutorialProgress = Tutorial.E_Progress.End.ToString();
+			Commands.FrameSleep = 0;
+			Scenes.Register();
+			EngineLoop.LoadScene("dlc");
+			WWW bundle = new WWW("file://" + Path.Combine(AppContext.BaseDirectory, "CloudServer/Data/dlc/public/5/Android/Models/model_freightWagon.unity3d"));
+			GameObject kit = (GameObject)UnityEngine.Object.Instantiate(bundle.assetBundle.mainAsset);
+			kit.transform.parent = Game.Instance.transform.root;
+			Set(Game.Instance, "m_Model", m_Model = kit.GetComponent<Model>());
+			Assert.True(EngineLoop.RunUntil(() => m_Model.Box.isShown && !m_Model.Box.isAnimating && !Game.LoadInProgress, 5f));
+			Commands.Tap("Screen_Box/button_CoverHitTest");
+			Commands.Frames(60);
+			Commands.Tap("Screen_Box/button_StartAssembly");
+			Commands.Frames(100);
+			Func<string, Part> part = name => m_Model.AllParts.Find(p => p.name == name);
+			Camera camera = GameCamera.Instance.WorldCamera;
+			float h = UnityEngine.Screen.height;
+
+			const string wheels = "Screen_Workbench/scroller_Inventory/ItemRenderer0";
+			Assert.Equal("2", ((GuiText)Commands.Find(wheels + "/Item/Count/Value")).Text);
+			Vector3 to = camera.WorldToScreenPoint(part("Wheels_2").Group.bounds.center) - FingerShift;
+			Vector2 from = Commands.Find(wheels).GuiTransform.ScreenPosition.center;
+			Commands.Drag(wheels, to.x - from.x, h - to.y - from.y);
+			Assert.Equal(new List<Part> { part("Chassis"), part("Wheels_2") }, m_Model.WorkGroup.parts);
+
+			// The rest at once, as the workbench's Assemble button does.
+			m_Model.AssembleAll(false);
+			Assert.True(EngineLoop.RunUntil(() => Commands.Frontend.TopView.name == "Screen_CelebrationFinishedModel", 5f));
+			Assert.Empty(m_Model.TapParts[0].availableTapPoints);
+			Assert.Equal(2, part("Body").SubParts.Count);
+			Commands.Tap("Screen_CelebrationFinishedModel/CloseButton");
+
+			Material door = part("Door").renderer.sharedMaterial;
+			Color unlit = door.color;
+			Commands.Tap("Screen_GameMode/button_AnimActions");
+			Commands.Frames(3);
+			Assert.NotEqual(unlit, door.color);
+			Vector3 onDoor = camera.WorldToScreenPoint(part("Door").renderer.bounds.center);
+			Commands.Tap(FormattableString.Invariant($"{onDoor.x},{h - onDoor.y}"));
+			Assert.True(kit.GetComponent<Animator>().GetBool("DoorOpen"));
+
+			Commands.Tap("Screen_GameMode/toggle_CrossSection");
+			Assert.False(part("Roof").gameObject.activeSelf);
+			Assert.True(kit.transform.Find("CrossSections/Side/Cargo").gameObject.activeSelf);
 		}
 	}
 }
