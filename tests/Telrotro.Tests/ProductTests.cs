@@ -140,7 +140,7 @@ namespace Telrotro.Tests {
 			Assert.True(Pil.IsInCache(Info(FreightWagon)));
 
 			// Opened from the hub as the collection opens a kit: the workbench loads it from the cache into its box.
-			GameSave.TutorialProgress = Tutorial.E_Progress.End.ToString();
+			Tutorial.Instance.RestoreTutorial(Tutorial.E_Progress.End);
 			TelrotroStart.Scenes.Register();
 			EngineLoop.LoadScene("hub");
 			Assert.True(Hub.Instance.OpenWorkbenchWithModel(downloaded));

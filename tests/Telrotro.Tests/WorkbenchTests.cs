@@ -270,7 +270,7 @@ namespace Telrotro.Tests {
 		// door, which a tap then opens, and cut the roof away.
 		[Fact]
 		public void TheServedKitsMultiPartTapPartAnimationAndCrossSectionRunThroughTheGui() {
-			GameSave.TutorialProgress = Tutorial.E_Progress.End.ToString();
+			Tutorial.Instance.RestoreTutorial(Tutorial.E_Progress.End);
 			Commands.FrameSleep = 0;
 			Scenes.Register();
 			EngineLoop.LoadScene("dlc");
