@@ -91,9 +91,10 @@ namespace UnityEngine {
 		public static void SendFocus(bool focus) {
 			foreach (Behaviour b in Active()) { Send(b, "OnApplicationFocus", new object[] { focus }); Send(b, "OnApplicationPause", new object[] { !focus }); }
 		}
-		/// <summary>Quits: OnApplicationQuit to every live behaviour, then the prefs are saved.</summary>
+		/// <summary>Quits: OnApplicationQuit to every live behaviour, then every object is destroyed (OnDestroy runs) and the prefs are saved.</summary>
 		public static void Quit() {
 			foreach (Behaviour b in Active()) Send(b, "OnApplicationQuit", null);
+			foreach (GameObject go in SceneObjects()) if (go.transform.parent == null) DestroyNow(go);
 			PlayerPrefs.Save();
 			QuitRequested = true;
 		}

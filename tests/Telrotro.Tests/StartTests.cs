@@ -11,17 +11,32 @@ namespace Telrotro.Tests {
 		// the shop on top of the frontend's stack.
 		[Fact]
 		public void TheHubsStoreButtonOpensTheShop() {
-			// A finished tutorial: the hub stays on its menu instead of handing over to the tutorial's workbench.
+			HubMenu();
+
+			Commands.Tap("Screen_Hub/BottomGroup/button_Store");
+
+			Assert.Equal("Screen_Shop", Commands.Frontend.TopView.name);
+		}
+
+		// A quit with the settings open keeps their change: the quit destroys the scene, and Options saves as it goes.
+		[Fact]
+		public void QuittingWithTheSettingsOpenKeepsTheMusicToggle() {
+			HubMenu();
+			Commands.Tap("Screen_Hub/button_Settings");
+			Commands.Tap("Screen_SettingsControls/toggle_Music");
+			EngineLoop.Quit();
+			Assert.False(GameSave.MusicEnabled);
+		}
+
+		// The start's hub scene on its menu: a finished tutorial, so the hub stays on its menu instead of handing over to
+		// the tutorial's workbench.
+		static void HubMenu() {
 			GameSave.TutorialProgress = Tutorial.E_Progress.End.ToString();
 			Commands.FrameSleep = 0;
 			Scenes.Register();
 			EngineLoop.LoadScene("hub");
 			Assert.True(EngineLoop.RunUntil(() => Commands.Frontend != null && Commands.Frontend.TopView != null
 				&& Commands.Frontend.TopView.name == "Screen_Hub"));
-
-			Commands.Tap("Screen_Hub/BottomGroup/button_Store");
-
-			Assert.Equal("Screen_Shop", Commands.Frontend.TopView.name);
 		}
 
 		// A first run as the README's walk-through plays it, up to the hub: its typed commands take the player through the
