@@ -6,7 +6,8 @@ using UnityEngine;
 /// present LocalPosition and LocalScale as the start pose; the end pose is the start moved by
 /// m_Offset and scaled by m_Scale (or the rectangle given to SetTargetPos). Play(false, ...) moves
 /// to the end pose and raises InterpolatorDone, Play(true, ...) moves back to the start pose and
-/// raises InterpolatorReverseDone. With queue a Play asked for while another runs waits for it.
+/// raises InterpolatorReverseDone. With m_Fade the node's FadeAlpha goes along: to 1 toward the end
+/// pose, to 0 toward the start pose. With queue a Play asked for while another runs waits for it.
 /// </summary>
 public class GuiTransformInterpolator : MonoBehaviour
 {
@@ -23,6 +24,8 @@ public class GuiTransformInterpolator : MonoBehaviour
 	private Vector2 m_Scale = Vector2.one;
 	[SerializeField]
 	private float m_Duration = 0.25f;
+	[SerializeField]
+	private bool m_Fade = false;
 
 	private bool m_Initialized;
 	private Rect m_SourcePos;
@@ -35,6 +38,7 @@ public class GuiTransformInterpolator : MonoBehaviour
 	private float m_Time;
 	private Rect m_FromPos;
 	private Vector2 m_FromScale;
+	private float m_FromAlpha;
 	private Queue<bool> m_Queue = new Queue<bool>();
 
 	public bool initialized
@@ -109,6 +113,7 @@ public class GuiTransformInterpolator : MonoBehaviour
 		m_Reverse = reverse;
 		m_FromPos = t.LocalPosition;
 		m_FromScale = t.LocalScale;
+		m_FromAlpha = Behaviour.FadeAlpha;
 		m_Time = 0;
 		m_Playing = true;
 		Step(0);
@@ -126,6 +131,8 @@ public class GuiTransformInterpolator : MonoBehaviour
 			Mathf.Lerp(m_FromPos.x, to.x, k), Mathf.Lerp(m_FromPos.y, to.y, k),
 			Mathf.Lerp(m_FromPos.width, to.width, k), Mathf.Lerp(m_FromPos.height, to.height, k));
 		t.LocalScale = m_FromScale + (toScale - m_FromScale) * k;
+		if (m_Fade)
+			Behaviour.FadeAlpha = Mathf.Lerp(m_FromAlpha, m_Reverse ? 0 : 1, k);
 
 		if (k < 1)
 			return;

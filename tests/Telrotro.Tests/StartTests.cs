@@ -18,6 +18,15 @@ namespace Telrotro.Tests {
 			Assert.Equal("Screen_Shop", Commands.Frontend.TopView.name);
 		}
 
+		// The hub's shop bubble fades in as the menu shows, and out again once it has been seen for a while.
+		[Fact]
+		public void TheHubsShopBubbleFadesInAndHides() {
+			HubMenu();
+			GuiBehaviour bubble = Commands.Find("Screen_Hub/BottomGroup/button_Store/Hint");
+			Assert.True(EngineLoop.RunUntil(() => bubble.FadeAlpha > 0.99f));
+			Assert.True(EngineLoop.RunUntil(() => bubble.FadeAlpha == 0f));
+		}
+
 		// A quit with the settings open keeps their change: the quit destroys the scene, and Options saves as it goes.
 		[Fact]
 		public void QuittingWithTheSettingsOpenKeepsTheMusicToggle() {
