@@ -192,6 +192,7 @@ namespace TelrotroStart {
 			StringBuilder sb = new StringBuilder();
 			GuiFrontend frontend = Frontend;
 			sb.AppendLine("scene: " + Application.loadedLevelName + (frontend == null ? ", no GUI frontend" : ", frontend " + frontend.name));
+			sb.AppendLine("sound: " + Sounds());
 			if (frontend == null) return sb.ToString();
 			List<GuiView> stack = Stack(frontend);
 			List<string> names = stack.ConvertAll(v => v.name + (v.IsVisible ? "" : " (hidden)"));
@@ -206,9 +207,18 @@ namespace TelrotroStart {
 				if (node is GuiToggle) sb.Append(((GuiToggle)node).Value ? "  on" : "  off");
 				if (node is GuiSlider) sb.Append("  ").Append(((GuiSlider)node).Value.ToString("0.##", CultureInfo.InvariantCulture));
 				if (!node.IsEnabled) sb.Append("  (disabled)");
+				if (node.FadeAlpha < 1f) sb.Append("  alpha ").Append(node.FadeAlpha.ToString("0.##", CultureInfo.InvariantCulture));
 				sb.AppendLine();
 			}
 			return sb.ToString();
+		}
+
+		/// <summary>The stand-in for the speakers: each playing audio source, its clip (a one-shot's is not kept) and volume.</summary>
+		static string Sounds() {
+			List<string> sounds = new List<string>();
+			foreach (AudioSource a in UnityEngine.Object.FindObjectsOfType<AudioSource>())
+				if (a.isPlaying) sounds.Add(a.name + (a.clip != null ? " " + a.clip.name : "") + " volume " + a.volume.ToString("0.##", CultureInfo.InvariantCulture));
+			return sounds.Count == 0 ? "(none)" : string.Join(", ", sounds);
 		}
 
 		/// <summary>The frontend's stack, bottom first.</summary>

@@ -10,6 +10,11 @@ namespace UnityEngine {
 		internal AudioClip() { name = ""; }
 		internal AudioClip(string name, float length) { this.name = name; m_Length = Math.Max(0f, length); }
 
+		// A clip of lengthSamples silent samples (the start's blank placeholders: a scene's clips are not here).
+		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool _3D, bool stream) {
+			return new AudioClip(name, (float)lengthSamples / frequency) { m_Frequency = frequency };
+		}
+
 		public float length { get { return m_Length; } }
 		public int frequency { get { return m_Frequency; } }
 	}

@@ -18,6 +18,27 @@ namespace Telrotro.Tests {
 			Assert.Equal("Screen_Shop", Commands.Frontend.TopView.name);
 		}
 
+		// The hub's music plays its playlist track after track; the settings' music toggle fades it out and back in.
+		[Fact]
+		public void TheHubsMusicRunsTrackAfterTrackAndTheToggleFadesItOutAndIn() {
+			HubMenu();
+			AudioSource music = Hub.Instance.GetComponent<AudioSource>();
+			AudioClip first = music.clip;
+			EngineLoop.StepFrames((int)(first.length * 30f) + 2);
+			Assert.True(music.isPlaying);
+			Assert.NotEqual(first, music.clip);
+
+			Commands.Tap("Screen_Hub/button_Settings");
+			float volume = music.volume;
+			Commands.Tap("Screen_SettingsControls/toggle_Music");
+			EngineLoop.StepFrames(2);
+			Assert.True(music.isPlaying && music.volume < volume);
+			EngineLoop.StepFrames(8);
+			Assert.False(music.isPlaying);
+			Commands.Tap("Screen_SettingsControls/toggle_Music");
+			Assert.True(music.isPlaying);
+		}
+
 		// The hub's shop bubble fades in as the menu shows, and out again once it has been seen for a while.
 		[Fact]
 		public void TheHubsShopBubbleFadesInAndHides() {
