@@ -462,7 +462,7 @@ public abstract class GuiFrontend : MonoBehaviour
 			{
 				GuiControl control = controls[j];
 				Vector2 p = point;
-				if (control.IsActiveAndEnabledInTree && control.CanHandleEvent(ref p))
+				if (control.IsActiveAndEnabledInTree && control.CanHandleEvent(ref p) && InsideLists(control, point))
 					return control;
 			}
 
@@ -474,6 +474,20 @@ public abstract class GuiFrontend : MonoBehaviour
 			}
 		}
 		return null;
+	}
+
+	/// <summary>
+	/// Whether the point lies within each list that holds the control: a row scrolled out of its list is not hit.
+	/// </summary>
+	private static bool InsideLists(GuiControl control, Vector2 point)
+	{
+		for (Transform t = control.transform.parent; t != null; t = t.parent)
+		{
+			GuiCoreList list = t.GetComponent<GuiCoreList>();
+			if (list != null && !list.GuiTransform.Position.Contains(point))
+				return false;
+		}
+		return true;
 	}
 
 	private static GuiControl ParentControl(GuiControl control)

@@ -49,8 +49,9 @@ public class GuiPhotoEditorPhotosRendererInline : GuiListItemRenderer
 	{
 		base.OnUpdate();
 
-		// The editor draws next to the selected photo, so nothing is drawn before one is selected.
-		if (m_Data == null || m_Rendered || PhotoEditor.Instance.selectedItemPhoto == null || Inventory.IsDragging)
+		// The editor draws next to the selected photo, so nothing is drawn before one is selected; a photo
+		// whose render texture was let go (the grid does so as it opens the photo) is drawn again.
+		if (m_Data == null || (m_Rendered && m_Data.textureRender != null) || PhotoEditor.Instance.selectedItemPhoto == null || Inventory.IsDragging)
 		{
 			return;
 		}

@@ -70,9 +70,18 @@ public class GuiScroller : GuiScrollingList
 			Scrolling();
 	}
 
+	/// <summary>
+	/// A list whose Scrolled listeners read the current item from its position (the photo strip reads
+	/// FirstVisible) first settles on the nearest whole item, then tells them.
+	/// </summary>
 	protected override void OnScrolled()
 	{
-		if (Scrolled != null)
-			Scrolled();
+		if (Scrolled == null)
+			return;
+		ScrollTo(GetRendererAtPosition(ScrollPosition));
+		if (!Mathf.Approximately(ScrollTargetPosition, ScrollPosition))
+			return;
+		StopScrolling();
+		Scrolled();
 	}
 }

@@ -50,6 +50,8 @@ namespace UnityEngine {
 		TextureFormat m_Format;
 		bool m_Mipmap;
 
+		// A blank placeholder texture (Resources).
+		internal Texture2D() : this(2, 2) { }
 		public Texture2D(int width, int height) : this(width, height, TextureFormat.ARGB32, true) { }
 		public Texture2D(int width, int height, TextureFormat format, bool mipmap) {
 			if (width < 0 || height < 0) throw new ArgumentException("Texture dimensions can not be negative");
