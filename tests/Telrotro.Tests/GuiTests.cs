@@ -117,6 +117,35 @@ namespace Telrotro.Tests {
 			Assert.Equal(1, list.Selection);
 		}
 
+		// A strip whose listener reads the current item from its position (the photo editor's) rests on a whole item; a
+		// row scrolled out of the strip over a button leaves the button its tap.
+		[Fact]
+		public void StripRestsOnAWholeItemAndItsRowsOutsideItTakeNoTap() {
+			GuiTestFrontend gui = Build("Menu | GuiTestView | 0 0 1280 800\nMenu/Button | GuiButton | 250 0 100 100\n" +
+				"Menu/Strip | GuiScroller | 0 0 200 100 | m_Horizontal=true\nMenu/Strip/Item | GuiListItemRenderer | 0 0 200 100");
+			string released = null;
+			gui.GetComponentInChildren<GuiButton>(true).Released = b => released = b.name;
+			gui.PushView("Menu");
+			int scrolled = 0;
+			GuiScroller strip = gui.GetComponentInChildren<GuiScroller>();
+			strip.Scrolled += () => scrolled++;
+			strip.DataProvider = this;
+
+			Input.SetMouseButton(0, true);
+			for (int x = 150; x >= 30; x -= 30) {
+				Input.SetMousePosition(new Vector3(x, Screen.height - 50, 0));
+				EngineLoop.Step();
+			}
+			Input.SetMouseButton(0, false);
+			EngineLoop.StepFrames(30);
+			Assert.Equal(1, strip.ScrollPosition, 3);
+			Assert.Equal(1, scrolled);
+
+			strip.ScrollPosition = 0.5f;
+			Tap(275, 50);
+			Assert.Equal("Button", released);
+		}
+
 		[Fact]
 		public void EscapeClosesTheTopViewUnlessTheViewSwallowsIt() {
 			GuiTestFrontend gui = Build("Menu | GuiTestView\nQuestion | GuiViewPopupYesNo\nStore | GuiViewPopupConnectingTelrotroStore");
