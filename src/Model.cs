@@ -378,7 +378,7 @@ public class Model : ProductBase
 
 	#region Assembly
 	/// <summary>
-	/// Every part goes to a piece of its own in the inventory, the bags are filled and get their
+	/// Every part goes to a piece of its own in the inventory, the stickers go, the bags are filled and get their
 	/// stored work groups, and the tap points are made available again.
 	/// </summary>
 	public void StartAssembly()
@@ -402,6 +402,7 @@ public class Model : ProductBase
 			group.AddPart(part);
 			m_PartGroups.Add(group);
 		}
+		ResetStickers();
 
 		for (int i = 0; i < m_TapParts.Count; ++i)
 		{
@@ -594,7 +595,7 @@ public class Model : ProductBase
 		if (group == null || group.assembled)
 			return;
 
-		AddToWorkGroup(group, E_ChangeWG_Reason.AddedToWorkGroup);
+		AddToWorkGroup(group, E_ChangeWG_Reason.AddPart);
 	}
 
 	/// <summary>

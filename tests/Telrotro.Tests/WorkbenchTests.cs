@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Telrotro.Tests {
 	// The workbench on a small kit built as a bundle holds it: a model with a box of one bag, a base
-	// and a wheel that connect, and a manual whose third page asks for the wheel.
+	// and a wheel that connect, and a manual whose second page asks for the base, its third for the wheel.
 	public class WorkbenchTests : EngineTest {
 		Model m_Model;
 		Part m_Base, m_Wheel;
@@ -57,6 +57,7 @@ namespace Telrotro.Tests {
 			ManualChapter chapter = new ManualChapter { Pages = new List<ManualPage>(), Papers = new List<ManualPaper> { new ManualPaper() } };
 			for (int i = 0; i < 3; i++)
 				chapter.Pages.Add(new ManualPage { Page = new Texture2D(4, 4), RequiredParts = new List<ManualRequiredPart>(), RequiredMultiParts = new List<ManualRequiredMultiPart>() });
+			chapter.Pages[1].RequiredParts.Add(new ManualRequiredPart { RequiredPart = m_Base });
 			chapter.Pages[2].RequiredParts.Add(new ManualRequiredPart { RequiredPart = m_Wheel });
 			m_Model.ManualContent = kit.AddComponent<AssemblyManualContent>();
 			m_Model.ManualContent.Chapters = new List<ManualChapter> { chapter };
@@ -170,6 +171,24 @@ namespace Telrotro.Tests {
 			Assert.True(m_Model.completed);
 			Assert.True(m_Model.Box.currentBag.assembled);
 			Assert.Equal(2, m_Model.ManualContent.Chapters[0].finishedPageIndex);
+		}
+
+		// Started anew (disassembled), the kit loses its stickers, and its bag puts the first part on the bench, which does
+		// the page asking for it.
+		[Fact]
+		public void AfterADisassemblyTheBagsFirstPartDoesItsPageAndTheWheelCompletesTheModel() {
+			BuildKit();
+			TakeBag();
+			m_Model.AssembleAll(false);
+			m_Model.Stickers.Add(new Model.StickerRecord());
+			Game.Instance.ResetModel();
+			Assert.True(EngineLoop.RunUntil(() => m_Model.Box.isShown && !m_Model.Box.isAnimating && !Game.LoadInProgress, 5f));
+			Assert.Empty(m_Model.Stickers);
+			Game.Instance.StartBagAssembly(m_Model.Box.currentBag);
+			Assert.True(EngineLoop.RunUntil(() => !m_Model.WorkGroup.empty, 5f));
+			Game.Instance.AssemblyManual.LeftPageIndex = 1;
+			DragWheel();
+			Assert.True(m_Model.completed);
 		}
 
 		[Fact]
