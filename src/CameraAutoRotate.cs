@@ -13,7 +13,7 @@ public class CameraAutoRotate : MonoBehaviour
 
     public bool isRotating
     {
-        get { return (m_CanAutorotate && 0 > m_InactiveTime); }
+        get { return (m_CanAutorotate && 0 <= m_InactiveTime); }
         set { SetIsRotating(value); }
     }
 
