@@ -3,8 +3,8 @@ using UnityEngine;
 /// <summary>
 /// The player's camera input (Player.cameraInputController): the CameraController reads the mouse
 /// and the touches into the blackboard's desire, and the orbit camera turns by the move gesture.
-/// The camera is left alone while a part is dragged or the manual holds the touch. Any input is
-/// told to InputControllerWasSomeInput (the idle auto-rotation listens).
+/// The camera is left alone while a part is dragged or the manual or a GUI control holds the
+/// touch. Any input is told to InputControllerWasSomeInput (the idle auto-rotation listens).
 /// </summary>
 public class CameraInputController : CameraController
 {
@@ -29,9 +29,11 @@ public class CameraInputController : CameraController
 		Player player = Player.Instance;
 		BlackBoard.DesiredState desire = player.BlackBoard.Desire;
 
+		GuiView topScreen = GuiFrontendTelrotro.TopScreen();
 		bool inputConsumed = !m_Initialized
 			|| player.IsDragging
-			|| (player.manualInputController != null && player.manualInputController.isActive);
+			|| (player.manualInputController != null && player.manualInputController.isActive)
+			|| (topScreen != null && topScreen.Frontend.HasCapture);
 
 		bool someInput = Update(inputConsumed);
 

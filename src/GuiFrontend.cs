@@ -40,6 +40,22 @@ public abstract class GuiFrontend : MonoBehaviour
 		get { return m_Stack.Count > 0 ? m_Stack[m_Stack.Count - 1] : null; }
 	}
 
+	/// <summary>
+	/// Whether a control holds the touch in progress (the scene behind the GUI leaves it alone).
+	/// </summary>
+	public bool HasCapture
+	{
+		get { return m_Capture != null; }
+	}
+
+	/// <summary>
+	/// Whether a touch that begins at the screen point goes to a control.
+	/// </summary>
+	public bool HitsControl(Vector2 screenPoint)
+	{
+		return HitTest(Canvas.ScreenToCanvasPoint(screenPoint)) != null;
+	}
+
 	// PUSH
 
 	public T PushView<T>() where T : GuiView

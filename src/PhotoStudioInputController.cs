@@ -40,7 +40,10 @@ public class PhotoStudioInputController : ControllerBase
 
 		if (!m_InputActive)
 		{
-			if (inStudio && !inputConsumed && state.Press0_State == E_PressState.Down)
+			// A touch that begins on a control of the studio's menu is the menu's, not the scene's.
+			GuiView topScreen = GuiFrontendTelrotro.TopScreen();
+			if (inStudio && !inputConsumed && state.Press0_State == E_PressState.Down
+				&& (topScreen == null || !topScreen.Frontend.HitsControl(state.Press0_Position)))
 			{
 				m_InputActive = true;
 				if (PhotoStudioInputStart != null)
