@@ -91,6 +91,7 @@ namespace TelrotroStart {
 		/// </summary>
 		public static string Tap(string path) {
 			Component target = At(path, out Vector2 centre);
+			OnScreen(centre);
 			string shown = target == null || target.gameObject.activeInHierarchy ? "" : " (not shown)";
 			Press(centre);
 			Frame();
@@ -105,6 +106,8 @@ namespace TelrotroStart {
 		/// </summary>
 		public static string Drag(string path, float dx, float dy, int button = 0) {
 			At(path, out Vector2 start);
+			OnScreen(start);
+			OnScreen(start + new Vector2(dx, dy));
 			// A finger's pace: about 20 pixels a frame.
 			int steps = Mathf.Max(6, Mathf.CeilToInt(new Vector2(dx, dy).magnitude / 20f));
 			Press(start, button);
@@ -144,6 +147,12 @@ namespace TelrotroStart {
 			GuiBehaviour widget = Find(path);
 			point = widget.GuiTransform.ScreenPosition.center;
 			return widget;
+		}
+
+		/// <summary>A point a finger can't press (off the screen) is refused.</summary>
+		static void OnScreen(Vector2 p) {
+			if (p.x < 0 || p.y < 0 || p.x >= Screen.width || p.y >= Screen.height)
+				throw new ArgumentException("refused: " + Point(p) + " is off the " + Screen.width + " x " + Screen.height + " screen");
 		}
 
 		/// <summary>Presses a key in one frame and releases it in the next (Escape acts on the release).</summary>
