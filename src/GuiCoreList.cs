@@ -5,7 +5,8 @@ using UnityEngine;
 /// A list of items from an IGuiListDataProvider. Its first child node is the item renderer (the
 /// template, kept hidden); the list makes copies of it named "ItemRenderer0", "ItemRenderer1"... for
 /// the rows that reach into its rectangle, lays them out one after another (down, or to the right when
-/// m_Horizontal) and has the provider fill each with UpdateRenderer (Invalidate refills them all). A tap on a row selects it
+/// m_Horizontal) and has the provider fill each with UpdateRenderer (Invalidate refills them all; a new
+/// provider fills them in the list's next update). A tap on a row selects it
 /// (ItemChanged when the selection changes) and raises ItemReleased; the touch that starts on a row
 /// raises ItemPressed. Setting Selection from code raises nothing.
 /// </summary>
@@ -37,7 +38,7 @@ public class GuiCoreList : GuiWidget
 		set
 		{
 			m_DataProvider = value;
-			Invalidate();
+			m_Invalid = true;
 		}
 	}
 
@@ -283,6 +284,13 @@ public class GuiCoreList : GuiWidget
 	protected void CancelPress()
 	{
 		m_PressedIndex = -1;
+	}
+
+	protected override void OnUpdate()
+	{
+		base.OnUpdate();
+		if (m_Invalid)
+			Refresh();
 	}
 
 	protected override void OnHandleEvent()

@@ -95,6 +95,8 @@ namespace Telrotro.Tests {
 			list.ItemChanged += (w, prev, curr) => changes.Add(prev + ">" + curr);
 			list.ItemReleased += (l, renderer, index) => changes.Add("released " + renderer.name + " " + index);
 			list.DataProvider = this;
+			Assert.Empty(m_Filled);
+			EngineLoop.Step();
 			Assert.Equal(new[] { 0, 1, 2 }, m_Filled);
 
 			Tap(100, 150);

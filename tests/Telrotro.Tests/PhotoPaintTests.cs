@@ -94,6 +94,8 @@ namespace Telrotro.Tests {
 
 		// A touch (y down) pressed at the first point, moved through the others and released.
 		static void Touch(params float[] xy) {
+			Input.SetMousePosition(new Vector3(xy[0], Screen.height - xy[1], 0));
+			EngineLoop.Step();
 			Input.SetMouseButton(0, true);
 			for (int i = 0; i < xy.Length; i += 2) {
 				Input.SetMousePosition(new Vector3(xy[i], Screen.height - xy[i + 1], 0));
