@@ -6,7 +6,8 @@ using UnityEngine;
 /// by type; a view not on the stack is hidden (its GameObject inactive). The frontend starts on its
 /// first Start (or first use): it hides and initializes every view (children before parents), calls
 /// OnInitialize, then OnShow; OnHide follows when it is disabled, OnDeinitialize when destroyed.
-/// Pushing a view puts it on top (a view already on the stack stays where it is); a view whose
+/// Pushing a view puts it on top (a view already on the stack stays where it is) and shows it in the
+/// frontend's LateUpdate, after the caller has handed it its data; a view whose
 /// StackModifier is HideUnderlayingViews hides the views under it that OnAllowHideView lets go.
 /// Popping takes a view off wherever it is, unless OnAllowPopView refuses and force is not given.
 ///
@@ -25,6 +26,7 @@ public abstract class GuiFrontend : MonoBehaviour
 	private GuiControl m_Capture;
 	private bool m_Initialized;
 	private bool m_Shown;
+	private bool m_StackChanged;
 
 	public GuiCanvas Canvas
 	{
@@ -70,7 +72,7 @@ public abstract class GuiFrontend : MonoBehaviour
 		m_Stack.Add(view);
 		view.Open();
 		OnViewPushed(view);
-		UpdateStack();
+		m_StackChanged = true;
 		return view;
 	}
 
@@ -329,6 +331,7 @@ public abstract class GuiFrontend : MonoBehaviour
 	/// </summary>
 	private void UpdateStack()
 	{
+		m_StackChanged = false;
 		List<GuiView> stack = new List<GuiView>(m_Stack);
 		bool[] visible = new bool[stack.Count];
 		bool hiding = false;
@@ -509,6 +512,12 @@ public abstract class GuiFrontend : MonoBehaviour
 	{
 		Initialize();
 		RouteInput();
+	}
+
+	private void LateUpdate()
+	{
+		if (m_StackChanged)
+			UpdateStack();
 	}
 
 	private void OnDestroy()

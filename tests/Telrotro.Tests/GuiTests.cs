@@ -37,6 +37,7 @@ namespace Telrotro.Tests {
 		// A press and release at a screen point given with y down, through the engine's input.
 		static void Tap(float x, float y) {
 			Input.SetMousePosition(new Vector3(x, Screen.height - y, 0));
+			EngineLoop.Step();
 			Input.SetMouseButton(0, true);
 			EngineLoop.Step();
 			Input.SetMouseButton(0, false);
@@ -54,7 +55,9 @@ namespace Telrotro.Tests {
 		public void PushAndPopByNameAndTypeRunTheHooksInOrder() {
 			GuiTestFrontend gui = Build("Menu | GuiTestView | 0 0 1280 800\nScreen_SettingsControls | GuiViewSettings | 0 0 1280 800");
 			gui.PushView("Menu");
+			EngineLoop.Step();
 			gui.PushView<GuiViewSettings>();
+			EngineLoop.Step();
 			Assert.Equal(new[] { "Menu.Open", "pushed Menu", "Menu.Visible", "Menu.Activated",
 				"Menu.Deactivated", "pushed Screen_SettingsControls", "Menu.Hidden" }, GuiTestFrontend.Log);
 
@@ -90,6 +93,7 @@ namespace Telrotro.Tests {
 			GuiTestFrontend gui = Build("Menu | GuiTestView | 0 0 1280 800\nMenu/List | GuiScroller | 0 0 200 300\n" +
 				"Menu/List/Item | GuiListItemRenderer | 0 0 200 100");
 			gui.PushView("Menu");
+			EngineLoop.Step();
 			GuiScroller list = gui.GetComponentInChildren<GuiScroller>();
 			List<string> changes = new List<string>();
 			list.ItemChanged += (w, prev, curr) => changes.Add(prev + ">" + curr);

@@ -198,6 +198,7 @@ namespace Telrotro.Tests {
 			GuiTestFrontend gui = Gui("Gallery | GuiTestView\nGallery/Albums | GuiScroller,GuiPhotoGalleryInventory | 0 0 400 300\n" +
 				"Gallery/Albums/Item | GuiListItemRenderer | 0 0 400 100\nGallery/Albums/Item/Label | GuiText");
 			gui.PushView("Gallery");
+			EngineLoop.Step();
 			GuiPhotoGalleryInventory gallery = gui.GetComponentInChildren<GuiPhotoGalleryInventory>();
 			gallery.OnInitialize();
 			gallery.Show(true, gui);
