@@ -89,6 +89,18 @@ namespace Telrotro.Tests {
 		}
 
 		[Fact]
+		public void BlackBackdropGoesWhenThePopupOverItIsGone() {
+			GuiTestFrontend gui = Build("Menu | GuiTestView | 0 0 1280 800\nPopup_Black | GuiViewBlack\nPopup | GuiViewPopupOk | 400 300 400 200");
+			gui.PushView("Menu");
+			gui.PushView("Popup_Black");
+			gui.PushView<GuiViewPopupOk>();
+			EngineLoop.Step();
+			gui.PopView<GuiViewPopupOk>();
+			EngineLoop.Step();
+			Assert.Equal("Menu", gui.TopView.name);
+		}
+
+		[Fact]
 		public void ListAsksItsProviderAndSelectsTheTappedItem() {
 			GuiTestFrontend gui = Build("Menu | GuiTestView | 0 0 1280 800\nMenu/List | GuiScroller | 0 0 200 300\n" +
 				"Menu/List/Item | GuiListItemRenderer | 0 0 200 100");
