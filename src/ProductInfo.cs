@@ -51,6 +51,7 @@ public abstract class ProductInfo
     {
         // copy all data
         Visible = source.Visible;
+        ProductFlags = source.ProductFlags;
         Version = source.Version;
         PackageName = source.PackageName;
         MainAssetName = source.MainAssetName;
@@ -61,6 +62,7 @@ public abstract class ProductInfo
         ProductIdGooglePlay = source.ProductIdGooglePlay;
         ProductIdAppleAppStore = source.ProductIdAppleAppStore;
         SearchKeywords = source.SearchKeywords;
+        NumberOfItems = source.NumberOfItems;
         PackageSize = source.PackageSize;
         BoxArtSize = source.BoxArtSize;
     }
