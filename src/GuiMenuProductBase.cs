@@ -430,11 +430,9 @@ public abstract class GuiMenuProductBase : GuiMenu, IGuiListDataProvider
             }
         }
 
-        // toUpdate is declared outside the loop and not reset. A None or All entry therefore keeps
-        // the previous label and rewrites it with that entry's count of zero.
-        GuiText toUpdate = null ;
         foreach (var pair in map)
         {
+            GuiText toUpdate = null ;
             switch (pair.Key)
             {
                 case E_ProductType.None:
