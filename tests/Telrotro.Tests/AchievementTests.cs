@@ -1,13 +1,10 @@
 using System.Collections.Generic;
 using DeltaDNA;
+using TelrotroStart;
 using UnityEngine;
 using Xunit;
 
 namespace Telrotro.Tests {
-	// A frontend that holds the achievement popup.
-	public class AchievementTestFrontend : GuiFrontend {
-	}
-
 	// Sign-in, achievements, analytics and the tweened label, through the plugin stand-ins.
 	public class AchievementTests : EngineTest {
 		[Fact]
@@ -22,10 +19,13 @@ namespace Telrotro.Tests {
 
 		[Fact]
 		public void CompletedAchievementIsSavedAndItsPopupShown() {
-			AchievementTestFrontend gui = new GameObject("Gui").AddComponent<AchievementTestFrontend>();
-			GuiLayout.Build(gui, "Popup | GuiViewPopUpAchievement,GuiBehaviourAnimation | 400 300 400 200\nPopup/Caption | GuiText | 400 300 400 50");
-			GuiViewPopUpAchievement popup = gui.PushView<GuiViewPopUpAchievement>();
-			EngineLoop.Step();
+			// The hub as the start builds it from the game's layout, its tutorial finished.
+			GameSave.TutorialProgress = Tutorial.E_Progress.End.ToString();
+			Scenes.Register();
+			EngineLoop.LoadScene("hub");
+			Assert.True(EngineLoop.RunUntil(() => Commands.Frontend != null && Commands.Frontend.TopView != null));
+			GuiFrontend gui = Commands.Frontend;
+			GuiViewPopUpAchievement popup = gui.GetView<GuiViewPopUpAchievement>();
 			Assert.False(popup.IsVisible);
 
 			GameAchievements.Instance.ReportAchievement(E_AchievementID.SharePhoto, 120f, gui);
