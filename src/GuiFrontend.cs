@@ -516,7 +516,8 @@ public abstract class GuiFrontend : MonoBehaviour
 
 	private void LateUpdate()
 	{
-		if (m_StackChanged)
+		// A view shown here may push another (its OnVisible): that one is shown in the same frame.
+		while (m_StackChanged)
 			UpdateStack();
 	}
 
