@@ -94,6 +94,8 @@ namespace Telrotro.Tests {
 
 		// A touch (y down) pressed at the first point, moved through the others and released.
 		static void Touch(params float[] xy) {
+			Input.SetMousePosition(new Vector3(xy[0], Screen.height - xy[1], 0));
+			EngineLoop.Step();
 			Input.SetMouseButton(0, true);
 			for (int i = 0; i < xy.Length; i += 2) {
 				Input.SetMousePosition(new Vector3(xy[i], Screen.height - xy[i + 1], 0));
@@ -196,6 +198,7 @@ namespace Telrotro.Tests {
 			GuiTestFrontend gui = Gui("Gallery | GuiTestView\nGallery/Albums | GuiScroller,GuiPhotoGalleryInventory | 0 0 400 300\n" +
 				"Gallery/Albums/Item | GuiListItemRenderer | 0 0 400 100\nGallery/Albums/Item/Label | GuiText");
 			gui.PushView("Gallery");
+			EngineLoop.Step();
 			GuiPhotoGalleryInventory gallery = gui.GetComponentInChildren<GuiPhotoGalleryInventory>();
 			gallery.OnInitialize();
 			gallery.Show(true, gui);
