@@ -144,6 +144,7 @@ namespace Telrotro.Tests {
 			string released = null;
 			gui.GetComponentInChildren<GuiButton>(true).Released = b => released = b.name;
 			gui.PushView("Menu");
+			EngineLoop.Step();
 			int scrolled = 0;
 			GuiScroller strip = gui.GetComponentInChildren<GuiScroller>();
 			strip.Scrolled += () => scrolled++;
