@@ -69,27 +69,38 @@ namespace Telrotro.Tests {
 				&& Commands.Frontend.TopView.name == "Screen_Hub"));
 		}
 
-		// A first run as the README's walk-through plays it, up to the hub: its typed commands take the player through the
-		// whole tutorial, and the tutorial's end leaves the hub on its menu.
+		// A first run as the README's walk-through plays it: its typed commands take the player through the whole tutorial,
+		// whose end leaves the hub on its menu; then through the hub's menus to a photo taken in the studio and shared to the
+		// gallery, and to the game's own quit.
 		[Fact]
-		public void TheReadmesFirstRunTakesThePlayerThroughTheTutorialToTheHubsMenu() {
+		public void TheReadmesWalkThroughTakesThePlayerThroughTheTutorialAndTheMenus() {
 			Commands.FrameSleep = 0;
 			Scenes.Register();
 			EngineLoop.LoadScene("hub");
 			StringWriter output = new StringWriter();
-			foreach (string line in ReadmeFirstRun()) Commands.Run(line, output);
+			foreach (string line in ReadmeBlock(0)) Commands.Run(line, output);
 
 			Assert.DoesNotContain("no widget", output.ToString());
 			Assert.True(Tutorial.Instance.finished);
 			Assert.Equal("Screen_Hub", Commands.Frontend.TopView.name);
+
+			foreach (string line in ReadmeBlock(1)) if (!EngineLoop.QuitRequested) Commands.Run(line, output);
+			Assert.DoesNotContain("no widget", output.ToString());
+			Assert.DoesNotContain("refused", output.ToString());
+			Assert.Single(Directory.GetFiles(Path.Combine(Application.persistentDataPath, "Models", "DodgeViper_prefab", "Photos"), "*.png"));
+			Assert.Single(Directory.GetFiles(Path.Combine(Application.persistentDataPath, "Pictures"), "*.png", SearchOption.AllDirectories));
+			Assert.True(EngineLoop.QuitRequested);
 		}
 
-		// The README's first walk-through block, from the start's command line to the blank line that ends it.
-		static IEnumerable<string> ReadmeFirstRun() {
+		// The README's walk-through blocks (0: the first run, from the start's command line; 1: the hub's menus), each to the
+		// blank line that ends it.
+		static IEnumerable<string> ReadmeBlock(int block) {
 			string dir = AppContext.BaseDirectory;
 			while (!File.Exists(Path.Combine(dir, "README.md"))) dir = Path.GetDirectoryName(dir);
 			string[] lines = File.ReadAllLines(Path.Combine(dir, "README.md"));
-			for (int i = Array.FindIndex(lines, l => l.Contains("$ TELROTRO_DATA=")) + 1; lines[i].Length > 0; i++) yield return lines[i];
+			int i = Array.FindIndex(lines, l => l.Contains("$ TELROTRO_DATA=")) + 1;
+			if (block == 1) i = Array.FindIndex(lines, Array.FindIndex(lines, i, l => l.Length == 0), l => l.StartsWith("    "));
+			for (; lines[i].Length > 0; i++) yield return lines[i];
 		}
 	}
 }
