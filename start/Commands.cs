@@ -209,7 +209,8 @@ namespace TelrotroStart {
 			GuiView top = frontend.TopView;
 			if (top == null) return sb.ToString();
 			foreach (GuiBehaviour node in top.GetComponentsInChildren<GuiBehaviour>(false)) {
-				if (node == top || !(node is GuiControl || node is GuiText)) continue;
+				// Controls, texts and what the GUI animates (a hint bubble is an image that slides and fades).
+				if (node == top || !(node is GuiControl || node is GuiText || node.GetComponent<GuiTransformInterpolator>() != null)) continue;
 				sb.Append("  ").Append(PathOf(node, frontend.transform)).Append("  ").Append(node.GetType().Name);
 				string text = node is GuiText ? ((GuiText)node).Text : null;
 				if (!string.IsNullOrEmpty(text)) sb.Append("  \"").Append(text.Replace("\n", "\\n")).Append('"');
@@ -217,6 +218,8 @@ namespace TelrotroStart {
 				if (node is GuiSlider) sb.Append("  ").Append(((GuiSlider)node).Value.ToString("0.##", CultureInfo.InvariantCulture));
 				if (!node.IsEnabled) sb.Append("  (disabled)");
 				if (node.FadeAlpha < 1f) sb.Append("  alpha ").Append(node.FadeAlpha.ToString("0.##", CultureInfo.InvariantCulture));
+				Vector2 centre = node.GuiTransform.ScreenPosition.center;
+				if (centre.x < 0 || centre.y < 0 || centre.x >= Screen.width || centre.y >= Screen.height) sb.Append("  (off screen)");
 				sb.AppendLine();
 			}
 			return sb.ToString();
