@@ -128,7 +128,7 @@ public class GuiImageHiddingAnim
 		float alpha = 1;
 		if (m_FadeInTime > 0 && m_Time < m_FadeInTime)
 			alpha = m_Time / m_FadeInTime;
-		else if (m_Time > m_FadeInTime + m_MainTime)
+		else if (m_Time >= m_FadeInTime + m_MainTime)
 			alpha = m_FadeOutTime > 0 ? Mathf.Clamp01(1 - (m_Time - m_FadeInTime - m_MainTime) / m_FadeOutTime) : 0;
 
 		GuiTransform t = m_Image.GuiTransform;

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// A named slide of its node's layout over m_Duration seconds of Time. Initialize takes the node's
+/// A named slide of its node's layout over m_Duration seconds of Time. Initialize (the first call) takes the node's
 /// present LocalPosition and LocalScale as the start pose; the end pose is the start moved by
 /// m_Offset and scaled by m_Scale (or the rectangle given to SetTargetPos). Play(false, ...) moves
 /// to the end pose and raises InterpolatorDone, Play(true, ...) moves back to the start pose and
@@ -70,6 +70,9 @@ public class GuiTransformInterpolator : MonoBehaviour
 
 	public void Initialize()
 	{
+		// Once: a menu that initializes on each showing (the photo studio) keeps the poses of its layout.
+		if (m_Initialized)
+			return;
 		GuiTransform t = Behaviour.GuiTransform;
 		m_SourcePos = t.LocalPosition;
 		m_SourceScale = t.LocalScale;

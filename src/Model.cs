@@ -512,6 +512,10 @@ public class Model : ProductBase
 	{
 		if (WorkGroup == null || WorkGroup.empty)
 			return;
+		// The bag's first part alone stays: after the tutorial the inventory does not list it.
+		if (hasBox && Box.currentBag != null && WorkGroup.single && WorkGroup.basePart == Box.currentBag.initialPart
+			&& (Tutorial.Instance == null || Tutorial.Instance.finished))
+			return;
 
 		Group newGroup = CreateGroup(WorkGroup.basePart.name, false);
 		newGroup.AddGroup(WorkGroup);

@@ -186,6 +186,7 @@ namespace Telrotro.Tests {
 		// the page asking for it.
 		[Fact]
 		public void AfterADisassemblyTheBagsFirstPartDoesItsPageAndTheWheelCompletesTheModel() {
+			Tutorial.Instance.RestoreTutorial(Tutorial.E_Progress.End);
 			BuildKit();
 			TakeBag();
 			m_Model.AssembleAll(false);
@@ -195,6 +196,9 @@ namespace Telrotro.Tests {
 			Assert.Empty(m_Model.Stickers);
 			Game.Instance.StartBagAssembly(m_Model.Box.currentBag);
 			Assert.True(EngineLoop.RunUntil(() => !m_Model.WorkGroup.empty, 5f));
+			// Alone on the bench, the bag's first part is not put back: the inventory would not list it.
+			m_Model.PutWorkGroupBackToInventory();
+			Assert.False(m_Model.WorkGroup.empty);
 			Game.Instance.AssemblyManual.LeftPageIndex = 1;
 			DragWheel();
 			Assert.True(m_Model.completed);
