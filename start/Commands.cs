@@ -91,7 +91,7 @@ namespace TelrotroStart {
 		/// </summary>
 		public static string Tap(string path) {
 			Component target = At(path, out Vector2 centre);
-			OnScreen(centre);
+			Refuse(centre);
 			string shown = target == null || target.gameObject.activeInHierarchy ? "" : " (not shown)";
 			Press(centre);
 			Frame();
@@ -106,8 +106,8 @@ namespace TelrotroStart {
 		/// </summary>
 		public static string Drag(string path, float dx, float dy, int button = 0) {
 			At(path, out Vector2 start);
-			OnScreen(start);
-			OnScreen(start + new Vector2(dx, dy));
+			Refuse(start);
+			Refuse(start + new Vector2(dx, dy));
 			// A finger's pace: about 20 pixels a frame.
 			int steps = Mathf.Max(6, Mathf.CeilToInt(new Vector2(dx, dy).magnitude / 20f));
 			Press(start, button);
@@ -149,9 +149,13 @@ namespace TelrotroStart {
 			return widget;
 		}
 
+		static bool OnScreen(Vector2 p) {
+			return p.x >= 0 && p.y >= 0 && p.x < Screen.width && p.y < Screen.height;
+		}
+
 		/// <summary>A point a finger can't press (off the screen) is refused.</summary>
-		static void OnScreen(Vector2 p) {
-			if (p.x < 0 || p.y < 0 || p.x >= Screen.width || p.y >= Screen.height)
+		static void Refuse(Vector2 p) {
+			if (!OnScreen(p))
 				throw new ArgumentException("refused: " + Point(p) + " is off the " + Screen.width + " x " + Screen.height + " screen");
 		}
 
@@ -218,8 +222,7 @@ namespace TelrotroStart {
 				if (node is GuiSlider) sb.Append("  ").Append(((GuiSlider)node).Value.ToString("0.##", CultureInfo.InvariantCulture));
 				if (!node.IsEnabled) sb.Append("  (disabled)");
 				if (node.FadeAlpha < 1f) sb.Append("  alpha ").Append(node.FadeAlpha.ToString("0.##", CultureInfo.InvariantCulture));
-				Vector2 centre = node.GuiTransform.ScreenPosition.center;
-				if (centre.x < 0 || centre.y < 0 || centre.x >= Screen.width || centre.y >= Screen.height) sb.Append("  (off screen)");
+				if (!OnScreen(node.GuiTransform.ScreenPosition.center)) sb.Append("  (off screen)");
 				sb.AppendLine();
 			}
 			return sb.ToString();

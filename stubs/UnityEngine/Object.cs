@@ -128,6 +128,12 @@ namespace UnityEngine {
 			}
 		}
 
+		/// <summary>A new serialized object of a class; one with no parameterless constructor is made without one.</summary>
+		internal static object NewSerialized(Type t) {
+			try { return Activator.CreateInstance(t, true); }
+			catch (MissingMethodException) { return System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t); }
+		}
+
 		internal static bool IsSerialized(FieldInfo f) {
 			if (f.IsStatic || f.IsInitOnly || f.IsLiteral || f.IsNotSerialized) return false;
 			if (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) return false;
@@ -159,9 +165,7 @@ namespace UnityEngine {
 				return nl;
 			}
 			if (t.IsValueType && t.Namespace == "UnityEngine") return v;
-			// A class with no parameterless constructor (e.g. one whose only constructor takes arguments) is made without one.
-			object copy = t.IsValueType ? v : t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes) != null
-				? Activator.CreateInstance(t, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
+			object copy = t.IsValueType ? v : NewSerialized(t);
 			for (Type bt = t; bt != null && bt != typeof(object); bt = bt.BaseType) {
 				foreach (FieldInfo f in bt.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
 					if (f.IsNotSerialized || f.IsStatic) continue;
