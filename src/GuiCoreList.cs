@@ -255,6 +255,15 @@ public class GuiCoreList : GuiWidget
 	}
 
 	/// <summary>
+	/// Whether the child is one of the list's rows (or their template), not another widget of the list.
+	/// </summary>
+	public bool IsRow(Transform child)
+	{
+		GuiBehaviour row = child.GetComponent<GuiBehaviour>();
+		return row != null && (row == ItemRenderer || m_Renderers.Contains(row));
+	}
+
+	/// <summary>
 	/// The row under a canvas point, or null.
 	/// </summary>
 	private GuiBehaviour RendererAt(Vector2 point, out int index)

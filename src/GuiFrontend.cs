@@ -496,14 +496,15 @@ public abstract class GuiFrontend : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Whether the point lies within each list that holds the control: a row scrolled out of its list is not hit.
+	/// Whether the point lies within each list whose row holds the control: a row scrolled out of its list is not
+	/// hit; the list's own buttons beside it are.
 	/// </summary>
 	private static bool InsideLists(GuiControl control, Vector2 point)
 	{
-		for (Transform t = control.transform.parent; t != null; t = t.parent)
+		for (Transform row = control.transform; row.parent != null; row = row.parent)
 		{
-			GuiCoreList list = t.GetComponent<GuiCoreList>();
-			if (list != null && !list.GuiTransform.Position.Contains(point))
+			GuiCoreList list = row.parent.GetComponent<GuiCoreList>();
+			if (list != null && list.IsRow(row) && !list.GuiTransform.Position.Contains(point))
 				return false;
 		}
 		return true;

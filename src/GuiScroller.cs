@@ -71,17 +71,17 @@ public class GuiScroller : GuiScrollingList
 	}
 
 	/// <summary>
-	/// A list whose Scrolled listeners read the current item from its position (the photo strip reads
-	/// FirstVisible) first settles on the nearest whole item, then tells them.
+	/// A list that stops first settles on the nearest whole item (a page of the shop), then tells its
+	/// Scrolled listeners, who read the current item from its position (the photo strip reads
+	/// FirstVisible).
 	/// </summary>
 	protected override void OnScrolled()
 	{
-		if (Scrolled == null)
-			return;
 		ScrollTo(GetRendererAtPosition(ScrollPosition));
 		if (!Mathf.Approximately(ScrollTargetPosition, ScrollPosition))
 			return;
 		StopScrolling();
-		Scrolled();
+		if (Scrolled != null)
+			Scrolled();
 	}
 }

@@ -1,8 +1,9 @@
 using UnityEngine;
 
 /// <summary>
-/// A horizontal slider with a value from 0 to 1, set by touching or dragging across it. A change made
-/// by touch raises ValueChanged; Value and SetValue from code raise nothing.
+/// A slider with a value from 0 to 1, set by touching or dragging along it: across a wide one (0 at
+/// the left), up and down a tall one (0 at the top). A change made by touch raises ValueChanged; Value
+/// and SetValue from code raise nothing.
 /// </summary>
 public class GuiSlider : GuiWidget
 {
@@ -32,7 +33,8 @@ public class GuiSlider : GuiWidget
 			case GuiEvent.Type.TouchBegin:
 			case GuiEvent.Type.TouchMoved:
 				Rect position = GuiTransform.Position;
-				float value = position.width > 0 ? Mathf.Clamp01((e.Point.x - position.x) / position.width) : m_Value;
+				float value = position.height > position.width ? Mathf.Clamp01((e.Point.y - position.y) / position.height)
+					: position.width > 0 ? Mathf.Clamp01((e.Point.x - position.x) / position.width) : m_Value;
 				if (!Mathf.Approximately(value, m_Value))
 				{
 					float prev = m_Value;

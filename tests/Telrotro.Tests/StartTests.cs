@@ -7,6 +7,14 @@ using Xunit;
 
 namespace Telrotro.Tests {
 	public class StartTests : EngineTest {
+		CloudServer.CloudServerStandIn m_Server;
+
+		public override void Dispose() {
+			if (m_Server != null) m_Server.Stop();
+			Environment.SetEnvironmentVariable("TELROTRO_HOSTS", null);
+			base.Dispose();
+		}
+
 		// The start's hub scene, built as the start builds it: a tap on the store button through the engine's input puts
 		// the shop on top of the frontend's stack.
 		[Fact]
@@ -67,6 +75,68 @@ namespace Telrotro.Tests {
 			EngineLoop.LoadScene("hub");
 			Assert.True(EngineLoop.RunUntil(() => Commands.Frontend != null && Commands.Frontend.TopView != null
 				&& Commands.Frontend.TopView.name == "Screen_Hub"));
+		}
+
+		// The current kit (the tutorial's) opened from the hub's menu as a player opens it: its box opened, the assembly.
+		static void Workbench() {
+			HubMenu();
+			Commands.Tap("Screen_Hub/BottomGroup/button_Workbench");
+			Assert.True(EngineLoop.RunUntil(() => Commands.Frontend != null && Commands.Frontend.TopView != null
+				&& Commands.Frontend.TopView.name == "Screen_Box"));
+			Commands.Frames(30);
+			Commands.Tap("Screen_Box/button_CoverHitTest");
+			Commands.Frames(30);
+			Commands.Tap("Screen_Box/button_StartAssembly");
+			Commands.Frames(60);
+			Assert.Equal("Screen_Workbench", Commands.Frontend.TopView.name);
+		}
+
+		// A swipe across the shop's pages settles on a whole page: past half a page on the next, short of it back.
+		[Fact]
+		public void ShopPagesSettleOnAWholePageAfterASwipe() {
+			m_Server = Program.StartServices(TextWriter.Null);
+			HubMenu();
+			Commands.Tap("Screen_Hub/BottomGroup/button_Store");
+			Commands.Frames(120);
+			GuiScroller pages = (GuiScroller)Commands.Find("Screen_Shop/Models/scroller_ProductsTwo");
+			Commands.Drag("Screen_Shop/Models/scroller_ProductsTwo/ItemRenderer0/ModelSmall_1 (Instance)/Box/Button", -300, 0);
+			Commands.Frames(60);
+			Assert.Equal(0f, pages.ScrollPosition);
+			Commands.Drag("Screen_Shop/Models/scroller_ProductsTwo/ItemRenderer0/ModelSmall_1 (Instance)/Box/Button", -700, 0);
+			Commands.Frames(60);
+			Assert.Equal(1f, pages.ScrollPosition);
+		}
+
+		// The quit question takes every tap around its box: the menu's buttons under it are not reached.
+		[Fact]
+		public void APopupTakesTheTapsAroundItsBox() {
+			HubMenu();
+			Commands.Key("escape");
+			Commands.Tap("Screen_Hub/BottomGroup/button_Store");
+			Assert.Equal("Popup_YesNo", Commands.Frontend.TopView.name);
+			Assert.False(Commands.Frontend.Contains<GuiMenuProductShop>());
+		}
+
+		// A drag that begins on the inventory's own close button beside the strip is the button's, not the camera's.
+		[Fact]
+		public void ADragOnTheInventorysCloseButtonDoesNotOrbitTheCamera() {
+			Workbench();
+			Quaternion before = GameCamera.Instance.Transform.rotation;
+			Commands.Drag("Screen_Workbench/scroller_Inventory/CloseButton", 400, 0);
+			Assert.Equal(0f, Quaternion.Angle(before, GameCamera.Instance.Transform.rotation));
+		}
+
+		// The studio's field-of-view slider, a tall strip, follows a drag up along it, and the studio's field of view with it.
+		[Fact]
+		public void TheStudiosFieldOfViewSliderFollowsADragUp() {
+			Workbench();
+			Commands.Tap("Screen_Workbench/CloseButton");
+			Commands.Tap("Screen_GameMode/button_PhotoStudio");
+			Commands.Tap("640,400");
+			Commands.Frames(30);
+			Commands.Tap("Screen_PhotoStudio/toggle_Fov");
+			Commands.Drag("Screen_PhotoStudio/slider_Fov", 0, -120);
+			Assert.Equal(0.9f, PhotoStudio.Instance.fovSliderValue, 3);
 		}
 
 		// A first run as the README's walk-through plays it: its typed commands take the player through the whole tutorial,
