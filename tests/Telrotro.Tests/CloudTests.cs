@@ -49,21 +49,6 @@ namespace Telrotro.Tests {
 		}
 
 		[Fact]
-		public void ProductIndexIsFetchedUnlessTheCachedVersionIsCurrent() {
-			CloudAction.ProductIndex.Fetch fetch = new CloudAction.ProductIndex.Fetch(0);
-			Send(fetch);
-			Assert.True(fetch.IsSuccess);
-			Assert.Equal(5, fetch.Version);
-			Assert.Equal(3, fetch.ModelInfo.Count);
-			Assert.Equal("model_freightWagon", fetch.BargainInfo[0].BargainItemInfo[1].PackageName);
-
-			CloudAction.ProductIndex.Fetch current = new CloudAction.ProductIndex.Fetch(5);
-			Send(current);
-			Assert.True(current.IsSuccess);
-			Assert.Null(current.ModelInfo);
-		}
-
-		[Fact]
 		public void TranslationIsDownloaded() {
 			m_Server.DataFolder = Path.Combine(DataFolder, "cloud");
 			Directory.CreateDirectory(Path.Combine(m_Server.DataFolder, "translations"));

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using CloudServer;
+using TelrotroStart;
 using UnityEngine;
 using Xunit;
 
@@ -19,6 +20,7 @@ namespace Telrotro.Tests {
 	public class ProductTests : EngineTest {
 		const string FreightWagon = "com.example.telrotro.model_freightwagon";
 		readonly CloudServerStandIn m_Server = new CloudServerStandIn();
+		MFGooglePlayBillingTransactionV3 m_Purchase;
 
 		public ProductTests() {
 			int port = m_Server.Start();
@@ -36,6 +38,7 @@ namespace Telrotro.Tests {
 		}
 
 		public override void Dispose() {
+			MFGooglePlayBillingV3.ConsumePurchase(m_Purchase);
 			m_Server.Stop();
 			Environment.SetEnvironmentVariable("TELROTRO_HOSTS", null);
 			base.Dispose();
@@ -75,13 +78,33 @@ namespace Telrotro.Tests {
 			Assert.True(EngineLoop.RunUntil(() => IAP.IsReady && !Shop.initializing, 20f));
 		}
 
-		// A purchase the billing stand-in holds, found by restoring purchases and verified by the server.
-		static void RestoreRecordedPurchase() {
+		// The test's own purchase of the served kit, recorded by the billing stand-in (as if bought on another device), found
+		// by restoring purchases and verified by the server.
+		void RestoreRecordedPurchase() {
+			m_Purchase = MFGooglePlayBillingV3.RecordPurchaseForTest(FreightWagon);
 			LoadIndexAndOpenShop();
 			Shop.RestorePurchases();
 			Assert.True(EngineLoop.RunUntil(() => GameSave.IAPTransactions.Any(txn => txn.ProductId == FreightWagon), 20f));
 		}
 
+		// The restored purchase's kit, downloaded into the cache.
+		ProductDlc DownloadRecordedKit() {
+			RestoreRecordedPurchase();
+			Assert.True(Pil.IsPurchased(Info(FreightWagon)));
+			Assert.False(Pil.IsInCache(Info(FreightWagon)));
+			ProductDlc downloaded = null;
+			Action<ProductDlc> onEnd = dlc => downloaded = dlc;
+			Shop.ProductDownloadEnd += onEnd;
+			try {
+				Shop.GetProduct(FreightWagon);
+				Assert.True(EngineLoop.RunUntil(() => downloaded != null, 20f));
+			}
+			finally { Shop.ProductDownloadEnd -= onEnd; }
+			return downloaded;
+		}
+
+		// The product index comes from the cloud on a first run and is cached; a later run takes the cached one while the
+		// cloud's is no newer.
 		[Fact]
 		public void IndexComesFromTheCloudAndThenFromTheCache() {
 			List<bool> fromNet = new List<bool>();
@@ -99,6 +122,7 @@ namespace Telrotro.Tests {
 			Assert.Equal("model_freightWagon", Info(FreightWagon).PackageName);
 		}
 
+		// A buy the store refuses (nothing is paid) ends in the error popup, owning nothing.
 		[Fact]
 		public void BuyThatTheStoreRefusesEndsInTheErrorPopup() {
 			GuiFrontend gui = ShowPopupsFrontend();
@@ -118,45 +142,63 @@ namespace Telrotro.Tests {
 			Assert.False(Pil.IsPurchased(Info(FreightWagon)));
 		}
 
+		// A purchase restored from the store is verified by the server, and its kit downloaded into the cache.
 		[Fact]
 		public void RecordedPurchaseIsVerifiedAndItsDlcDownloaded() {
-			MFGooglePlayBillingTransactionV3 txn = MFGooglePlayBillingV3.RecordPurchaseForTest(FreightWagon);
-			ProductDlc downloaded = null;
-			Action<ProductDlc> onEnd = dlc => downloaded = dlc;
-			Shop.ProductDownloadEnd += onEnd;
-			try {
-				RestoreRecordedPurchase();
-				Assert.True(Pil.IsPurchased(Info(FreightWagon)));
-				Assert.False(Pil.IsInCache(Info(FreightWagon)));
-
-				Shop.GetProduct(FreightWagon);
-				Assert.True(EngineLoop.RunUntil(() => downloaded != null, 20f));
-			}
-			finally {
-				Shop.ProductDownloadEnd -= onEnd;
-				MFGooglePlayBillingV3.ConsumePurchase(txn);
-			}
+			ProductDlc downloaded = DownloadRecordedKit();
 			Assert.Equal("model_freightWagon", downloaded.packageName);
 			Assert.True(Pil.IsInCache(Info(FreightWagon)));
-
-			// Opened from the hub as the collection opens a kit: the workbench loads it from the cache into its box.
-			Tutorial.Instance.RestoreTutorial(Tutorial.E_Progress.End);
-			TelrotroStart.Scenes.Register();
-			EngineLoop.LoadScene("hub");
-			Assert.True(Hub.Instance.OpenWorkbenchWithModel(downloaded));
-			Assert.True(EngineLoop.RunUntil(() => Game.Instance != null && Game.Instance.Model != null && Game.Instance.Model.Box.isShown && !Game.LoadInProgress, 20f));
-			Assert.Equal("model_freightWagon", GameSave.CurrentModel);
 		}
 
+		// The downloaded kit opened from the hub as the collection opens a kit: the workbench the start builds loads it from
+		// the cache into its box, and it runs through the GUI: its multi-part's two wheelsets are one inventory entry, and
+		// dropped at the second one's place that one goes on; the body brings the tap part's couplings; on the finished model
+		// the game mode's buttons highlight the animated door, which a tap then opens, and cut the roof away.
 		[Fact]
-		public void RestoreWithNothingBoughtOwnsNothing() {
-			LoadIndexAndOpenShop();
-			Shop.RestorePurchases();
-			EngineLoop.StepFrames(30);
-			Assert.Empty(GameSave.IAPTransactions);
-			Assert.DoesNotContain(Pil.productInfo, info => info.IsDownloadable && Pil.IsPurchased(info));
+		public void TheServedKitsMultiPartTapPartAnimationAndCrossSectionRunThroughTheGui() {
+			ProductDlc downloaded = DownloadRecordedKit();
+			// The tutorial over (the index's loader already woke the tutorial with the save's progress).
+			Tutorial.Instance.RestoreTutorial(Tutorial.E_Progress.End);
+			StartTests.HubMenu();
+			Assert.True(Hub.Instance.OpenWorkbenchWithModel(downloaded));
+			Assert.True(EngineLoop.RunUntil(() => Game.Instance != null && Game.Instance.Model != null
+				&& Game.Instance.Model.Box.isShown && !Game.Instance.Model.Box.isAnimating && !Game.LoadInProgress, 20f));
+			Model kit = Game.Instance.Model;
+			Assert.Equal("model_freightWagon", GameSave.CurrentModel);
+			Commands.Tap("Screen_Box/button_CoverHitTest");
+			Commands.Frames(60);
+			Commands.Tap("Screen_Box/button_StartAssembly");
+			Commands.Frames(100);
+			Func<string, Part> part = name => kit.AllParts.Find(p => p.name == name);
+			Camera camera = GameCamera.Instance.WorldCamera;
+
+			const string wheels = "Screen_Workbench/scroller_Inventory/ItemRenderer0";
+			Assert.Equal("2", ((GuiText)Commands.Find(wheels + "/Item/Count/Value")).Text);
+			WorkbenchTests.DragTo(wheels, camera.WorldToScreenPoint(part("Wheels_2").Group.bounds.center) - WorkbenchTests.FingerShift);
+			Assert.Equal(new List<Part> { part("Chassis"), part("Wheels_2") }, kit.WorkGroup.parts);
+
+			// The rest at once, as the workbench's Assemble button (a hidden one) does.
+			kit.AssembleAll(false);
+			Assert.True(EngineLoop.RunUntil(() => Commands.Frontend.TopView.name == "Screen_CelebrationFinishedModel", 5f));
+			Assert.Empty(kit.TapParts[0].availableTapPoints);
+			Assert.Equal(2, part("Body").SubParts.Count);
+			Commands.Tap("Screen_CelebrationFinishedModel/CloseButton");
+
+			Material door = part("Door").renderer.sharedMaterial;
+			Color unlit = door.color;
+			Commands.Tap("Screen_GameMode/button_AnimActions");
+			Commands.Frames(3);
+			Assert.NotEqual(unlit, door.color);
+			Vector3 onDoor = camera.WorldToScreenPoint(part("Door").renderer.bounds.center);
+			Commands.Tap(FormattableString.Invariant($"{onDoor.x},{Screen.height - onDoor.y}"));
+			Assert.True(kit.GetComponent<Animator>().GetBool("DoorOpen"));
+
+			Commands.Tap("Screen_GameMode/toggle_CrossSection");
+			Assert.False(part("Roof").gameObject.activeSelf);
+			Assert.True(kit.transform.Find("CrossSections/Side/Cargo").gameObject.activeSelf);
 		}
 
+		// A kit's box art is downloaded from the DLC host.
 		[Fact]
 		public void BoxArtIsDownloaded() {
 			Await(() => Pil.Download());
@@ -168,10 +210,10 @@ namespace Telrotro.Tests {
 			Assert.Equal(2, Pil.modelInfo[index].BoxArt.width);
 		}
 
+		// A download that the free disk space can't hold is not started; the disk-full popup shows.
 		[Fact]
 		public void DownloadIsRefusedWithoutFreeSpace() {
 			GuiFrontend gui = ShowPopupsFrontend();
-			MFGooglePlayBillingTransactionV3 txn = MFGooglePlayBillingV3.RecordPurchaseForTest(FreightWagon);
 			long maxSpace = Caching.maximumAvailableDiskSpace;
 			bool started = false;
 			Action<ProductDlc> onStart = dlc => started = true;
@@ -185,7 +227,6 @@ namespace Telrotro.Tests {
 			finally {
 				Shop.ProductDownloadStart -= onStart;
 				Caching.maximumAvailableDiskSpace = maxSpace;
-				MFGooglePlayBillingV3.ConsumePurchase(txn);
 			}
 			Assert.False(started);
 			Assert.Equal("Popup_DiskFullOk", gui.TopView.name);

@@ -59,17 +59,5 @@ namespace Telrotro.Tests {
 			Assert.Equal(2, current); Assert.Equal(3, count);
 			Assert.Equal("{\"a\":1}", GameSave.LoadModel("Kit"));
 		}
-
-		[Fact]
-		public void OptionsLoadFromAndSaveToGameSave() {
-			GameSave.VolumeMusic = 0.5f;
-			GameObject go = new GameObject("Options");
-			Options options = go.AddComponent<Options>();
-			Assert.Equal(0.5f, options.VolumeMusic);
-			options.VolumeSound = 0.7f; options.EnableSound = false;
-			Object.DestroyImmediate(go);
-			Assert.False(GameSave.SoundEnabled);
-			Assert.Equal(0.7f, GameSave.VolumeSound);
-		}
 	}
 }

@@ -7,17 +7,6 @@ using Xunit;
 
 namespace Telrotro.Tests {
 	public class StartTests : EngineTest {
-		// The start's hub scene, built as the start builds it: a tap on the store button through the engine's input puts
-		// the shop on top of the frontend's stack.
-		[Fact]
-		public void TheHubsStoreButtonOpensTheShop() {
-			HubMenu();
-
-			Commands.Tap("Screen_Hub/BottomGroup/button_Store");
-
-			Assert.Equal("Screen_Shop", Commands.Frontend.TopView.name);
-		}
-
 		// The hub's music plays its playlist track after track; the settings' music toggle fades it out and back in.
 		[Fact]
 		public void TheHubsMusicRunsTrackAfterTrackAndTheToggleFadesItOutAndIn() {
@@ -60,7 +49,7 @@ namespace Telrotro.Tests {
 
 		// The start's hub scene on its menu: a finished tutorial, so the hub stays on its menu instead of handing over to
 		// the tutorial's workbench.
-		static void HubMenu() {
+		internal static void HubMenu() {
 			GameSave.TutorialProgress = Tutorial.E_Progress.End.ToString();
 			Commands.FrameSleep = 0;
 			Scenes.Register();

@@ -1,341 +1,247 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Reflection;
 using TelrotroStart;
 using UnityEngine;
 using Xunit;
 
 namespace Telrotro.Tests {
-	// The workbench on a small kit built as a bundle holds it: a model with a box of one bag, a base
-	// and a wheel that connect, and a manual whose second page asks for the base, its third for the wheel.
+	// The workbench the start builds, on the tutorial's kit (Resources/Tutorial: a body, the bag's first part, with a
+	// spoiler and seats on the manual's second page and wheels on its third), driven by the start's commands.
 	public class WorkbenchTests : EngineTest {
-		Model m_Model;
-		Part m_Base, m_Wheel;
-		GameCamera m_Camera;
+		internal const string TutorialKit = "DodgeViper_prefab";
+		const string Inventory = "Screen_Workbench/scroller_Inventory";
 
-		static T Add<T>(GameObject go) where T : Component { return go.GetComponent<T>() ?? go.AddComponent<T>(); }
-		static GameObject Node(string name, Transform parent, Vector3 pos, bool cube = false) {
-			GameObject go = new GameObject(name);
-			go.transform.parent = parent;
-			go.transform.localPosition = pos;
-			if (cube) {
-				Mesh mesh = new Mesh();
-				mesh.vertices = new[] { new Vector3(-.5f, -.5f, -.5f), new Vector3(.5f, .5f, .5f) };
-				Add<MeshFilter>(go).sharedMesh = mesh;
-				Add<MeshRenderer>(go).sharedMaterial = new Material(Shader.Find("Diffuse"));
-			}
-			return go;
-		}
-		static void Set(object target, string field, object value) {
-			target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
-		}
-		static Vector3 Screen(Camera camera, Renderer renderer) { return camera.WorldToScreenPoint(renderer.bounds.center); }
-		static void Press(Vector3 pos, int button = 0) { Input.SetMousePosition(pos); Input.SetMouseButton(button, true); EngineLoop.Step(); }
-		static void Release(int button = 0) { Input.SetMouseButton(button, false); EngineLoop.Step(); }
-
-		// Builds the scene and steps until the model stands in its box.
-		void BuildKit() {
-			Input.SetAxis("Mouse ScrollWheel", 0f);
-			GameObject root = new GameObject("Game");
-			root.SetActive(false);
-			Add<Options>(root);
-			Game game = Add<Game>(root);
-			Add<ModelPartSelector>(root);
-
-			GameObject kit = Node("TestKit", root.transform, Vector3.zero);
-			m_Model = kit.AddComponent<Model>();
-			m_Model.AssetBundleInfo = new ModelInfo { PackageName = "TestKit", MainAssetName = "TestKit", ProductIdGooglePlay = "kit" };
-			m_Model.GhostMaterial = new Material(Shader.Find("Ghost"));
-			m_Model.CameraDefault = Node("CameraDefault", kit.transform, new Vector3(0, 2, -6)).transform;
-			m_Model.CameraDefault.LookAt(Vector3.zero);
-			m_Model.RootObject = Node("Root", kit.transform, Vector3.zero);
-			m_Base = Node("Base", m_Model.RootObject.transform, Vector3.zero, true).AddComponent<Part>();
-			m_Wheel = Node("Wheel", m_Model.RootObject.transform, new Vector3(1.2f, 0, 0), true).AddComponent<Part>();
-			m_Base.Connectors = new[] { m_Wheel };
-			m_Wheel.Connectors = new Part[0];
-			foreach (Part p in new[] { m_Base, m_Wheel }) { p.RequiredParts = new List<Part>(); p.NoGhostSubParts = new List<GameObject>(); }
-			m_Model.AllParts = new List<Part> { m_Base, m_Wheel };
-
-			ManualChapter chapter = new ManualChapter { Pages = new List<ManualPage>(), Papers = new List<ManualPaper> { new ManualPaper() } };
-			for (int i = 0; i < 3; i++)
-				chapter.Pages.Add(new ManualPage { Page = new Texture2D(4, 4), RequiredParts = new List<ManualRequiredPart>(), RequiredMultiParts = new List<ManualRequiredMultiPart>() });
-			chapter.Pages[1].RequiredParts.Add(new ManualRequiredPart { RequiredPart = m_Base });
-			chapter.Pages[2].RequiredParts.Add(new ManualRequiredPart { RequiredPart = m_Wheel });
-			m_Model.ManualContent = kit.AddComponent<AssemblyManualContent>();
-			m_Model.ManualContent.Chapters = new List<ManualChapter> { chapter };
-
-			// The box, inactive until shown, and its bag with a dummy for each part.
-			GameObject boxGo = Node("Box", kit.transform, new Vector3(0, 0, 20), true);
-			boxGo.SetActive(false);
-			Box box = boxGo.AddComponent<Box>();
-			box.m_Cover = Node("Cover", boxGo.transform, new Vector3(0, 1, 0), true);
-			box.m_CameraDefault = Node("BoxCamera", boxGo.transform, new Vector3(0, 3, -10)).transform;
-			box.m_CameraDefault.LookAt(boxGo.transform.position);
-			box.m_AnimationRoot = boxGo.transform;
-			Node("Animator", boxGo.transform, Vector3.zero).AddComponent<Animator>();
-			Transform bagCase = Node("Bag1", boxGo.transform, Vector3.zero).transform;
-			box.m_BagCases = new[] { new Box.BagCase { m_CaseRoot = bagCase, m_Cover = Node("BagCover", bagCase, Vector3.zero, true).GetComponent<Renderer>() } };
-			m_Model.Box = box;
-			m_Model.boxContentRoot = Node("BoxContent", kit.transform, new Vector3(0, 0, 20));
-			GameObject bagGo = Node("Bag1", m_Model.boxContentRoot.transform, new Vector3(3, 0, 0), true);
-			Bag bag = bagGo.AddComponent<Bag>();
-			bag.m_Scale = 1;
-			bag.m_HiddenParts = new GameObject[0];
-			bag.m_InitialPartDummy = Node("Base", bagGo.transform, Vector3.zero);
-			Node("Wheel", bagGo.transform, Vector3.zero);
-			Set(game, "m_Model", m_Model);
-			root.SetActive(true);
-
-			GameObject rig = new GameObject("CameraRig");
-			rig.SetActive(false);
-			Camera world = Node("Main Camera", rig.transform, Vector3.zero).AddComponent<Camera>();
-			world.gameObject.tag = "MainCamera";
-			Node("Light", world.transform, Vector3.zero).AddComponent<Light>();
-			m_Camera = rig.AddComponent<GameCamera>();
-			m_Camera.BoxCamera = Node("BoxCamera", rig.transform, Vector3.zero).AddComponent<Camera>();
-			m_Camera.OcclusionCamera = Node("OcclusionCamera", rig.transform, Vector3.zero).AddComponent<Camera>();
-			rig.AddComponent<CameraAutoRotate>();
-			rig.SetActive(true);
-			new GameObject("Player").AddComponent<Player>();
-			new GameObject("BoxManager").AddComponent<BoxManager>();
-
-			// The manual: the book under its root, with its pages found by name.
-			GameObject manual = new GameObject("Manual");
-			manual.SetActive(false);
-			manual.AddComponent<Manual>();
-			GameObject bookGo = Node("Book", Node("BookRoot", manual.transform, Vector3.zero).transform, Vector3.zero);
-			Add<AudioSource>(bookGo);
-			Book book = bookGo.AddComponent<Book>();
-			foreach (string name in new[] { "LeftPage", "RightPage", "NewPage" }) Node(name, bookGo.transform, Vector3.zero, true).AddComponent<Page>();
-			Node("ActivePage", bookGo.transform, Vector3.zero, true).AddComponent<ActivePage>();
-			Node("BookBackground", bookGo.transform, Vector3.zero, true).AddComponent<BookBackground>();
-			Node("ResizeHelper", bookGo.transform, Vector3.zero, true).AddComponent<ResizeHelper>();
-			book.m_BasicMaterials = new Material[4];
-			for (int i = 0; i < 4; i++) book.m_BasicMaterials[i] = new Material(Shader.Find("Page"));
-			book.m_PaperTextures = new Texture[] { new Texture2D(4, 4) };
-			book.m_PageTextures = new Texture[0];
-			manual.SetActive(true);
-
-			Assert.True(EngineLoop.RunUntil(() => box.isShown && !box.isAnimating && !Game.LoadInProgress, 5f));
+		// The start's hub on its menu (the tutorial over, its kit the current one), and the tutorial's kit opened from it.
+		internal static Model OpenTutorialKit() {
+			GameSave.CurrentModel = TutorialKit;
+			StartTests.HubMenu();
+			return OpenTheCurrentKit();
 		}
 
-		// Opens the cover, pulls the bag, and steps until the bag's first part is on the work group.
-		void TakeBag() {
-			Box box = m_Model.Box;
-			box.TouchHitTest(Screen(m_Camera.BoxCamera, box.m_Cover.GetComponent<Renderer>()));
-			Assert.True(EngineLoop.RunUntil(() => box.isBagOut, 5f));
-			box.TouchHitTest(Screen(m_Camera.BoxCamera, box.currentBag.GetComponent<Renderer>()));
-			Assert.True(EngineLoop.RunUntil(() => !box.isShown && !m_Model.WorkGroup.empty, 5f));
-			EngineLoop.StepFrames(10);
+		// The hub's workbench button, as a player taps it on the menu: the workbench with the current kit in its box.
+		static Model OpenTheCurrentKit() {
+			Assert.True(EngineLoop.RunUntil(() => Commands.Frontend != null && Commands.Frontend.TopView != null
+				&& Commands.Frontend.TopView.name == "Screen_Hub"));
+			Commands.Tap("Screen_Hub/BottomGroup/button_Workbench");
+			Assert.True(EngineLoop.RunUntil(() => Game.Instance != null && Game.Instance.Model != null
+				&& Game.Instance.Model.Box.isShown && !Game.Instance.Model.Box.isAnimating && !Game.LoadInProgress));
+			Commands.Frames(30);
+			return Game.Instance.Model;
 		}
 
-		// A device's offset of a dragged part from the finger (DragGroup's).
-		static Vector3 FingerShift {
+		// A tap opens the box, the start button takes its bag out: the workbench, the bag's first part on it.
+		internal static void TakeBag() {
+			Commands.Tap("Screen_Box/button_CoverHitTest");
+			Commands.Frames(30);
+			Commands.Tap("Screen_Box/button_StartAssembly");
+			Assert.True(EngineLoop.RunUntil(() => !Game.Instance.Model.WorkGroup.empty));
+			Commands.Frames(60);
+		}
+
+		internal static Part Part(string name) { return Game.Instance.Model.AllParts.Find(p => p.name == name); }
+
+		// A device's offset of a dragged part from the finger (DragGroup's), in screen pixels (y up).
+		internal static Vector3 FingerShift {
 			get {
-				float w = UnityEngine.Screen.width, h = UnityEngine.Screen.height;
+				float w = Screen.width, h = Screen.height;
 				return new Vector3(-Mathf.Max(w, h) * 0.05f, Mathf.Min(w, h) * 0.1f);
 			}
 		}
 
-		// Drags the wheel through the part input from aside onto its place (followed on the screen
-		// while the camera frames the drag, the last steps slow enough to snap) and drops it.
-		void DragWheel() {
-			Camera camera = m_Camera.WorldCamera;
-			// The inventory borrows the camera's light before any drag; the occlusion render needs it.
-			m_Camera.BorrowLightFromMainCameraToTextureCamera(false);
-			Vector3 pos = camera.WorldToScreenPoint(m_Wheel.Group.bounds.center) - FingerShift + new Vector3(-150, -80);
-			Press(pos);
-			Assert.True(Player.Instance.partInputController.BeginDrag(m_Wheel.Group, pos));
-			for (int i = 0; i < 60 && !Player.Instance.BlackBoard.DragGroup.IsSnapped; i++) {
-				Vector3 step = camera.WorldToScreenPoint(m_Wheel.Group.bounds.center) - FingerShift - pos;
-				pos += step.magnitude > 20 ? step.normalized * 20 : step + new Vector3(i % 2 == 0 ? 1 : -1, 0);
-				Input.SetMousePosition(pos);
-				EngineLoop.Step();
-			}
-			Release();
-			EngineLoop.StepFrames(2);
+		// Drags the widget to a screen point (y up).
+		internal static void DragTo(string path, Vector3 to) {
+			Vector2 from = Commands.Find(path).GuiTransform.ScreenPosition.center;
+			Commands.Drag(path, to.x - from.x, Screen.height - to.y - from.y);
 		}
 
+		// The manual's right page (the closed book's cover) turned to the left by a drag from its middle, found by the book.
+		static void TurnThePage() {
+			Book book = Game.Instance.AssemblyManual.book;
+			Vector2 sum = Vector2.zero;
+			int count = 0;
+			for (float x = 0; x < Screen.width; x += 10)
+				for (float y = 0; y < Screen.height; y += 10)
+					if (book.IsPosOnBook(new Vector2(x, y)) == TapPlacesManager.E_TapPlaceType.PageRight) { sum += new Vector2(x, y); count++; }
+			sum /= count;
+			Commands.Drag(FormattableString.Invariant($"{sum.x},{Screen.height - sum.y}"), -300, 0);
+			Commands.Frames(60);
+		}
+
+		// The part's row in the inventory the workbench shows.
+		static string Row(Part part) {
+			GuiInventoryRenderer row = Array.Find(Commands.Find(Inventory).GetComponentsInChildren<GuiInventoryRenderer>(),
+				r => r.Data != null && r.Data.groups.Contains(part.Group));
+			Assert.True(row != null, part.name + " is in no row of the inventory");
+			return Inventory + "/" + row.name;
+		}
+
+		// Drags the part out of its inventory row onto its place on the model. The camera frames a drag (the bench and the
+		// part's place), so a first drag, let go under the model, shows where the place then stands on the screen; the
+		// second drops the part there, at the finger's offset.
+		static void DragOntoItsPlace(string name) {
+			Part part = Part(name);
+			Vector3 place = Vector3.zero;
+			Player.DragEndsDelegate framed = (original, dragged, placed) =>
+				place = GameCamera.Instance.WorldCamera.WorldToScreenPoint(part.Group.bounds.center) - FingerShift;
+			Player.Instance.DragEnds += framed;
+			DragTo(Row(part), new Vector3(900, 40));
+			Player.Instance.DragEnds -= framed;
+			Commands.Frames(60);
+			DragTo(Row(part), place);
+			Commands.Frames(30);
+		}
+
+		// The manual opened, its second page's parts, the page turned, the wheels: the kit finished.
+		internal static void AssembleTheKit() {
+			TurnThePage();
+			DragOntoItsPlace("Spoiler");
+			DragOntoItsPlace("Seats");
+			TurnThePage();
+			DragOntoItsPlace("Wheels");
+		}
+
+		// The sticker shop of the game-mode menu, its first sticker dragged onto the body; the gizmo shows around it.
+		internal static Model.StickerRecord DragAStickerOntoTheBody() {
+			Commands.Tap("Screen_GameMode/button_StickerShop");
+			Commands.Frames(30);
+			DragTo("Screen_StickerShop/scroller_Stickers/ItemRenderer0", GameCamera.Instance.WorldCamera.WorldToScreenPoint(Part("Body").Group.bounds.center));
+			return Game.Instance.Model.Stickers[0];
+		}
+
+		// The tutorial's kit finished, a sticker applied to its body, and the kit opened again from the hub: in its box (a
+		// finished kit of one bag shows its box again only when it is opened anew).
+		static Model FinishedKitWithAStickerInItsBox() {
+			OpenTutorialKit();
+			TakeBag();
+			AssembleTheKit();
+			Commands.Tap("Screen_CelebrationFinishedModel/CloseButton");
+			DragAStickerOntoTheBody();
+			Commands.Tap("Screen_StickerShop/Gizmo/button_Apply");
+			Commands.Tap("Screen_StickerShop/CloseButton");
+			Commands.Tap("Screen_GameMode/button_Hub");
+			Model kit = OpenTheCurrentKit();
+			Assert.Single(kit.Stickers);
+			return kit;
+		}
+
+		// Opening the box and taking its bag puts the bag's first part on the workbench.
 		[Fact]
 		public void OpeningTheBoxAndTakingTheBagPutsTheFirstPartOnTheWorkbench() {
-			BuildKit();
-			Assert.False(m_Model.Box.isCoverOpened);
+			Model kit = OpenTutorialKit();
+			Assert.False(kit.Box.isCoverOpened);
 			TakeBag();
-			Assert.Equal("Bag1", m_Model.Box.currentBag.name);
-			Assert.Equal(new List<Part> { m_Base }, m_Model.WorkGroup.parts);
-			Assert.Equal(50f, m_Model.GetProgress());
-			Assert.False(m_Model.completed);
+			Assert.Equal("Bag_1", kit.Box.currentBag.name);
+			Assert.Equal(new List<Part> { Part("Body") }, kit.WorkGroup.parts);
+			Assert.Equal(25f, kit.GetProgress());
+			Assert.False(kit.completed);
+			Assert.Equal("Screen_Workbench", Commands.Frontend.TopView.name);
 		}
 
+		// Parts dragged out of the inventory onto their places, page by page, finish the manual's pages and the model.
 		[Fact]
-		public void TheWheelDraggedOntoItsPlaceCompletesTheModel() {
-			BuildKit();
+		public void PartsDraggedOntoTheirPlacesCompleteTheModel() {
+			Model kit = OpenTutorialKit();
 			TakeBag();
-			Game.Instance.AssemblyManual.LeftPageIndex = 1;
-			Assert.Equal(new List<Part> { m_Wheel }, Game.Instance.AssemblyManual.pageRequiredParts);
-			DragWheel();
-			Assert.Equal(m_Model.WorkGroup, m_Wheel.Group);
-			Assert.Equal(100f, m_Model.GetProgress());
-			Assert.True(m_Model.completed);
-			Assert.True(m_Model.Box.currentBag.assembled);
-			Assert.Equal(2, m_Model.ManualContent.Chapters[0].finishedPageIndex);
+			AssembleTheKit();
+			Assert.Equal(100f, kit.GetProgress());
+			Assert.True(kit.completed);
+			Assert.True(kit.Box.currentBag.assembled);
+			Assert.Equal(3, kit.ManualContent.Chapters[0].finishedPageIndex);
+			Assert.Equal("Screen_CelebrationFinishedModel", Commands.Frontend.TopView.name);
 		}
 
-		// Started anew (disassembled), the kit loses its stickers, and its bag puts the first part on the bench, which does
-		// the page asking for it.
+		// Disassembled from its box, the kit loses its stickers; its bag puts the first part on the bench, which does the page
+		// asking for it and is not put back alone (the inventory would not list it); its last part completes it again.
 		[Fact]
-		public void AfterADisassemblyTheBagsFirstPartDoesItsPageAndTheWheelCompletesTheModel() {
-			Tutorial.Instance.RestoreTutorial(Tutorial.E_Progress.End);
-			BuildKit();
+		public void AfterADisassemblyTheBagsFirstPartDoesItsPageAndTheLastPartCompletesTheModel() {
+			Model kit = FinishedKitWithAStickerInItsBox();
+			Commands.Tap("Screen_Box/button_Disassemble");
+			Commands.Tap("Popup_DisassemblyYesNo/YesButton");
+			Assert.True(EngineLoop.RunUntil(() => kit.GetProgress() == 0f && kit.Box.isShown && !kit.Box.isAnimating && !Game.LoadInProgress));
+			Assert.Empty(kit.Stickers);
+			Commands.Frames(30);
 			TakeBag();
-			m_Model.AssembleAll(false);
-			m_Model.Stickers.Add(new Model.StickerRecord());
-			Game.Instance.ResetModel();
-			Assert.True(EngineLoop.RunUntil(() => m_Model.Box.isShown && !m_Model.Box.isAnimating && !Game.LoadInProgress, 5f));
-			Assert.Empty(m_Model.Stickers);
-			Game.Instance.StartBagAssembly(m_Model.Box.currentBag);
-			Assert.True(EngineLoop.RunUntil(() => !m_Model.WorkGroup.empty, 5f));
-			// Alone on the bench, the bag's first part is not put back: the inventory would not list it.
-			m_Model.PutWorkGroupBackToInventory();
-			Assert.False(m_Model.WorkGroup.empty);
-			Game.Instance.AssemblyManual.LeftPageIndex = 1;
-			DragWheel();
-			Assert.True(m_Model.completed);
+			Assert.Equal(new List<Part> { Part("Body") }, kit.WorkGroup.parts);
+			Assert.Equal(1, kit.ManualContent.Chapters[0].finishedPageIndex);
+			Commands.Tap("Screen_Workbench/button_PutBack");
+			Assert.False(kit.WorkGroup.empty);
+			AssembleTheKit();
+			Assert.True(kit.completed);
 		}
 
+		// The jobs' list: a new job (a copy of the finished kit cleared of its stickers) in the second slot, then the first
+		// job, saved as the list left it, is loaded back.
 		[Fact]
 		public void AJobSavedInASlotIsLoadedBack() {
-			BuildKit();
-			TakeBag();
-			m_Model.AssembleAll(false);
-			Assert.True(m_Model.completed);
-			m_Model.Save_Json(0);
-			GameSave.SetCurrentModelSave("TestKit", 1);
-			m_Model.PutWorkGroupBackToInventory();
-			m_Model.Save_Json(1);
-			Assert.Equal(0f, m_Model.GetProgress());
+			Model kit = FinishedKitWithAStickerInItsBox();
+			Commands.Tap("Screen_Box/button_StartAssembly");
+			Commands.Frames(30);
+			Commands.Tap("Screen_GameMode/button_Jobs");
+			Commands.Tap("Screen_Jobs/list_Jobs/ItemRenderer1");
+			Commands.Tap("Popup_DisassemblyOrClear/Group/NoButton");
+			Assert.True(EngineLoop.RunUntil(() => kit.Stickers.Count == 0 && InputManager.Enabled));
+			Assert.True(kit.completed);
 
-			GameSave.SetCurrentModelSave("TestKit", 0);
-			Game.Instance.ReloadModel();
-			Assert.True(EngineLoop.RunUntil(() => !Game.LoadInProgress && m_Model.WorkGroup.parts.Count == 2, 5f));
-			Assert.True(m_Model.completed);
-			Assert.Equal(m_Model.WorkGroup, m_Base.Group);
-			Assert.Equal(m_Model.Box.bags[0], m_Model.Box.currentBag);
+			Commands.Tap("Screen_Jobs/list_Jobs/ItemRenderer0");
+			Assert.True(EngineLoop.RunUntil(() => kit.Stickers.Count == 1 && InputManager.Enabled));
+			Assert.True(kit.completed);
+			GameSave.GetModelSavesInfo(TutorialKit, out int current, out int count);
+			Assert.Equal(0, current);
+			Assert.Equal(2, count);
 		}
 
+		// The closed manual's cover turned by a drag opens the book on the page of the parts after the first.
 		[Fact]
 		public void TheBookOpensWhenItsCoverIsTurnedByInput() {
-			BuildKit();
+			OpenTutorialKit();
 			TakeBag();
 			Manual manual = Game.Instance.AssemblyManual;
 			int turned = -2;
 			manual.PageWasTurned += index => turned = index;
-			// The middle of the points of the screen on the closed book's cover.
-			Vector3 onCover = Vector3.zero;
-			int count = 0;
-			for (float x = 0; x < UnityEngine.Screen.width; x += 10)
-				for (float y = 0; y < UnityEngine.Screen.height; y += 10)
-					if (manual.book.IsPosOnBook(new Vector2(x, y)) == TapPlacesManager.E_TapPlaceType.PageRight) { onCover += new Vector3(x, y); count++; }
-			onCover /= count;
-			// A few short steps lift the cover, then it is pulled far to the left and let go.
-			Press(onCover);
-			for (int i = 1; i <= 16; i++) { Input.SetMousePosition(onCover - new Vector3(i < 6 ? i * 5 : onCover.x * i / 16f, 0)); EngineLoop.Step(); }
-			Release();
-			Assert.True(EngineLoop.RunUntil(() => turned == 1, 5f));
+			TurnThePage();
+			Assert.Equal(1, turned);
 			Assert.Equal(1, manual.LeftPageIndex);
-			Assert.Equal(new List<Part> { m_Wheel }, manual.pageRequiredParts);
+			Assert.Equal(new[] { "Seats", "Spoiler" }, manual.pageRequiredParts.ConvertAll(p => p.name).ToArray());
 		}
 
+		// A drag over the scene turns the camera; the mouse wheel zooms, and the reset button takes the zoom back.
 		[Fact]
 		public void TheCameraOrbitsAndItsZoomResetsByInput() {
-			BuildKit();
+			OpenTutorialKit();
 			TakeBag();
 			BlackBoard.DesiredState desire = Player.Instance.BlackBoard.Desire;
-			Quaternion before = m_Camera.Transform.rotation;
-			Vector3 pos = new Vector3(UnityEngine.Screen.width / 2, UnityEngine.Screen.height / 3);
-			Press(pos);
-			for (int i = 0; i < 10; i++) { pos.x += 30; Input.SetMousePosition(pos); EngineLoop.Step(); }
-			Release();
-			Assert.True(Quaternion.Angle(before, m_Camera.Transform.rotation) > 5f);
+			Quaternion before = GameCamera.Instance.Transform.rotation;
+			Commands.Drag("200,400", 300, 0);
+			Assert.True(Quaternion.Angle(before, GameCamera.Instance.Transform.rotation) > 5f);
 
-			Input.SetAxis("Mouse ScrollWheel", 0.3f);
-			EngineLoop.Step();
-			Input.SetAxis("Mouse ScrollWheel", 0f);
-			EngineLoop.StepFrames(5);
+			Commands.Scroll(-20);
+			Commands.Frames(5);
 			Assert.True(desire.CanBeReset);
-			Press(pos, 2);
-			Release(2);
-			EngineLoop.StepFrames(5);
+			Commands.Tap("Screen_Workbench/button_ResetZoom");
+			Commands.Frames(5);
 			Assert.False(desire.CanBeReset);
 		}
 
+		// On a first run the hub hands over to the tutorial's kit; a tap opens its box, and the tutorial goes on to its next
+		// step once the step's hint has gone (it bursts by itself); the kit's first part is left for the player to drag.
 		[Fact]
 		public void OpeningTheTutorialKitsBoxAdvancesTheTutorialOnceItsHintIsClosed() {
-			Tutorial.Instance.RestoreTutorial(Tutorial.E_Progress.OpenBox);
-			BuildKit();
-			m_Model.AssetBundleInfo.PackageName = Tutorial.Instance.startModel;
-			m_Model.Box.TouchHitTest(Screen(m_Camera.BoxCamera, m_Model.Box.m_Cover.GetComponent<Renderer>()));
-			Assert.True(EngineLoop.RunUntil(() => Tutorial.Instance.advancing, 5f));
-			EngineLoop.StepFrames(30);
-			Assert.Equal(Tutorial.E_Progress.OpenBox, Tutorial.Instance.progress);
-			// The hint bubble closes.
-			Tutorial.Instance.OnTutorialHintDone();
-			Assert.True(EngineLoop.RunUntil(() => !Tutorial.Instance.advancing, 5f));
-			Assert.Equal(Tutorial.E_Progress.StartAssembly, Tutorial.Instance.progress);
-			// The tutorial kit's first part is left for the player to drag.
-			Assert.True(m_Model.WorkGroup.empty);
-		}
-
-		// The kit the cloud server stand-in serves, as Game's model in the workbench the start builds, run through the GUI:
-		// its multi-part's two wheelsets are one inventory entry, and dropped at the second one's place that one goes on;
-		// the body brings the tap part's couplings; on the finished model the game mode's buttons highlight the animated
-		// door, which a tap then opens, and cut the roof away.
-		[Fact]
-		public void TheServedKitsMultiPartTapPartAnimationAndCrossSectionRunThroughTheGui() {
-			Tutorial.Instance.RestoreTutorial(Tutorial.E_Progress.End);
 			Commands.FrameSleep = 0;
 			Scenes.Register();
-			EngineLoop.LoadScene("dlc");
-			WWW bundle = new WWW("file://" + Path.Combine(AppContext.BaseDirectory, "CloudServer/Data/dlc/public/5/Android/Models/model_freightWagon.unity3d"));
-			GameObject kit = (GameObject)UnityEngine.Object.Instantiate(bundle.assetBundle.mainAsset);
-			kit.transform.parent = Game.Instance.transform.root;
-			Set(Game.Instance, "m_Model", m_Model = kit.GetComponent<Model>());
-			Assert.True(EngineLoop.RunUntil(() => m_Model.Box.isShown && !m_Model.Box.isAnimating && !Game.LoadInProgress, 5f));
+			EngineLoop.LoadScene("hub");
+			Assert.True(EngineLoop.RunUntil(() => Game.Instance != null && Game.Instance.Model != null
+				&& Game.Instance.Model.Box.isShown && !Game.Instance.Model.Box.isAnimating && !Game.LoadInProgress));
+			Assert.Equal(Tutorial.E_Progress.OpenBox, Tutorial.Instance.progress);
+			float hintGone = float.MaxValue;
+			Commands.Find("Screen_Tutorial/tutorial_Hint").GetComponent<TutorialHint>().TutorialHintDone += () => hintGone = Time.time;
+
 			Commands.Tap("Screen_Box/button_CoverHitTest");
-			Commands.Frames(60);
-			Commands.Tap("Screen_Box/button_StartAssembly");
-			Commands.Frames(100);
-			Func<string, Part> part = name => m_Model.AllParts.Find(p => p.name == name);
-			Camera camera = GameCamera.Instance.WorldCamera;
-			float h = UnityEngine.Screen.height;
-
-			const string wheels = "Screen_Workbench/scroller_Inventory/ItemRenderer0";
-			Assert.Equal("2", ((GuiText)Commands.Find(wheels + "/Item/Count/Value")).Text);
-			Vector3 to = camera.WorldToScreenPoint(part("Wheels_2").Group.bounds.center) - FingerShift;
-			Vector2 from = Commands.Find(wheels).GuiTransform.ScreenPosition.center;
-			Commands.Drag(wheels, to.x - from.x, h - to.y - from.y);
-			Assert.Equal(new List<Part> { part("Chassis"), part("Wheels_2") }, m_Model.WorkGroup.parts);
-
-			// The rest at once, as the workbench's Assemble button does.
-			m_Model.AssembleAll(false);
-			Assert.True(EngineLoop.RunUntil(() => Commands.Frontend.TopView.name == "Screen_CelebrationFinishedModel", 5f));
-			Assert.Empty(m_Model.TapParts[0].availableTapPoints);
-			Assert.Equal(2, part("Body").SubParts.Count);
-			Commands.Tap("Screen_CelebrationFinishedModel/CloseButton");
-
-			Material door = part("Door").renderer.sharedMaterial;
-			Color unlit = door.color;
-			Commands.Tap("Screen_GameMode/button_AnimActions");
-			Commands.Frames(3);
-			Assert.NotEqual(unlit, door.color);
-			Vector3 onDoor = camera.WorldToScreenPoint(part("Door").renderer.bounds.center);
-			Commands.Tap(FormattableString.Invariant($"{onDoor.x},{h - onDoor.y}"));
-			Assert.True(kit.GetComponent<Animator>().GetBool("DoorOpen"));
-
-			Commands.Tap("Screen_GameMode/toggle_CrossSection");
-			Assert.False(part("Roof").gameObject.activeSelf);
-			Assert.True(kit.transform.Find("CrossSections/Side/Cargo").gameObject.activeSelf);
+			Assert.True(Tutorial.Instance.advancing);
+			Assert.True(EngineLoop.RunUntil(() => Tutorial.Instance.progress != Tutorial.E_Progress.OpenBox));
+			// The step's hint went first, a short pause before the step changed.
+			Assert.True(Time.time - hintGone > 0.29f);
+			Assert.Equal(Tutorial.E_Progress.StartAssembly, Tutorial.Instance.progress);
+			Assert.True(Game.Instance.Model.WorkGroup.empty);
 		}
 	}
 }
