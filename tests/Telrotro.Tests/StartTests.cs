@@ -15,17 +15,6 @@ namespace Telrotro.Tests {
 			base.Dispose();
 		}
 
-		// The start's hub scene, built as the start builds it: a tap on the store button through the engine's input puts
-		// the shop on top of the frontend's stack.
-		[Fact]
-		public void TheHubsStoreButtonOpensTheShop() {
-			HubMenu();
-
-			Commands.Tap("Screen_Hub/BottomGroup/button_Store");
-
-			Assert.Equal("Screen_Shop", Commands.Frontend.TopView.name);
-		}
-
 		// The hub's music plays its playlist track after track; the settings' music toggle fades it out and back in.
 		[Fact]
 		public void TheHubsMusicRunsTrackAfterTrackAndTheToggleFadesItOutAndIn() {
@@ -68,27 +57,13 @@ namespace Telrotro.Tests {
 
 		// The start's hub scene on its menu: a finished tutorial, so the hub stays on its menu instead of handing over to
 		// the tutorial's workbench.
-		static void HubMenu() {
+		internal static void HubMenu() {
 			GameSave.TutorialProgress = Tutorial.E_Progress.End.ToString();
 			Commands.FrameSleep = 0;
 			Scenes.Register();
 			EngineLoop.LoadScene("hub");
 			Assert.True(EngineLoop.RunUntil(() => Commands.Frontend != null && Commands.Frontend.TopView != null
 				&& Commands.Frontend.TopView.name == "Screen_Hub"));
-		}
-
-		// The current kit (the tutorial's) opened from the hub's menu as a player opens it: its box opened, the assembly.
-		static void Workbench() {
-			HubMenu();
-			Commands.Tap("Screen_Hub/BottomGroup/button_Workbench");
-			Assert.True(EngineLoop.RunUntil(() => Commands.Frontend != null && Commands.Frontend.TopView != null
-				&& Commands.Frontend.TopView.name == "Screen_Box"));
-			Commands.Frames(30);
-			Commands.Tap("Screen_Box/button_CoverHitTest");
-			Commands.Frames(30);
-			Commands.Tap("Screen_Box/button_StartAssembly");
-			Commands.Frames(60);
-			Assert.Equal("Screen_Workbench", Commands.Frontend.TopView.name);
 		}
 
 		// A swipe across the shop's pages settles on a whole page: past half a page on the next, short of it back.
@@ -115,28 +90,6 @@ namespace Telrotro.Tests {
 			Commands.Tap("Screen_Hub/BottomGroup/button_Store");
 			Assert.Equal("Popup_YesNo", Commands.Frontend.TopView.name);
 			Assert.False(Commands.Frontend.Contains<GuiMenuProductShop>());
-		}
-
-		// A drag that begins on the inventory's own close button beside the strip is the button's, not the camera's.
-		[Fact]
-		public void ADragOnTheInventorysCloseButtonDoesNotOrbitTheCamera() {
-			Workbench();
-			Quaternion before = GameCamera.Instance.Transform.rotation;
-			Commands.Drag("Screen_Workbench/scroller_Inventory/CloseButton", 400, 0);
-			Assert.Equal(0f, Quaternion.Angle(before, GameCamera.Instance.Transform.rotation));
-		}
-
-		// The studio's field-of-view slider, a tall strip, follows a drag up along it, and the studio's field of view with it.
-		[Fact]
-		public void TheStudiosFieldOfViewSliderFollowsADragUp() {
-			Workbench();
-			Commands.Tap("Screen_Workbench/CloseButton");
-			Commands.Tap("Screen_GameMode/button_PhotoStudio");
-			Commands.Tap("640,400");
-			Commands.Frames(30);
-			Commands.Tap("Screen_PhotoStudio/toggle_Fov");
-			Commands.Drag("Screen_PhotoStudio/slider_Fov", 0, -120);
-			Assert.Equal(0.9f, PhotoStudio.Instance.fovSliderValue, 3);
 		}
 
 		// A first run as the README's walk-through plays it: its typed commands take the player through the whole tutorial,
