@@ -17,12 +17,17 @@ namespace Telrotro.Tests {
 			Commands.Tap("Screen_Workbench/CloseButton");
 		}
 
-		// A photo of the kit taken in the studio: a tap on the scene brings in the studio's controls, then the shoot button.
-		static void TakePhoto() {
+		// The photo studio of the kit on the bench: a tap on the scene brings in the studio's controls.
+		static void StudioControls() {
 			KitOnTheBench();
 			Commands.Tap("Screen_GameMode/button_PhotoStudio");
 			Commands.Tap("640,400");
 			Commands.Frames(30);
+		}
+
+		// A photo of the kit taken with the studio's shoot button.
+		static void TakePhoto() {
+			StudioControls();
 			Commands.Tap("Screen_PhotoStudio/button_Shoot");
 			Commands.Frames(60);
 		}
@@ -84,8 +89,7 @@ namespace Telrotro.Tests {
 
 			Commands.Tap("Screen_PhotoStudio/CloseButton");
 			Commands.Tap("Screen_GameMode/button_Hub");
-			Assert.True(EngineLoop.RunUntil(() => Hub.Instance != null && Commands.Frontend.TopView != null
-				&& Commands.Frontend.TopView.name == "Screen_Hub"));
+			StartTests.AwaitHubMenu();
 			Commands.Tap("Screen_Hub/BottomGroup/button_PhotoAlbum");
 			Commands.Frames(30);
 			string opened = null;
@@ -135,10 +139,7 @@ namespace Telrotro.Tests {
 		// The studio's field-of-view slider, a tall strip, follows a drag up along it, and the studio's field of view with it.
 		[Fact]
 		public void TheStudiosFieldOfViewSliderFollowsADragUp() {
-			KitOnTheBench();
-			Commands.Tap("Screen_GameMode/button_PhotoStudio");
-			Commands.Tap("640,400");
-			Commands.Frames(30);
+			StudioControls();
 			Commands.Tap("Screen_PhotoStudio/toggle_Fov");
 			Commands.Drag("Screen_PhotoStudio/slider_Fov", 0, -120);
 			Assert.Equal(0.9f, PhotoStudio.Instance.fovSliderValue, 3);

@@ -62,6 +62,11 @@ namespace Telrotro.Tests {
 			Commands.FrameSleep = 0;
 			Scenes.Register();
 			EngineLoop.LoadScene("hub");
+			AwaitHubMenu();
+		}
+
+		// The hub's menu on top of its frontend, once the hub has loaded.
+		internal static void AwaitHubMenu() {
 			Assert.True(EngineLoop.RunUntil(() => Commands.Frontend != null && Commands.Frontend.TopView != null
 				&& Commands.Frontend.TopView.name == "Screen_Hub"));
 		}

@@ -20,8 +20,7 @@ namespace Telrotro.Tests {
 
 		// The hub's workbench button, as a player taps it on the menu: the workbench with the current kit in its box.
 		static Model OpenTheCurrentKit() {
-			Assert.True(EngineLoop.RunUntil(() => Commands.Frontend != null && Commands.Frontend.TopView != null
-				&& Commands.Frontend.TopView.name == "Screen_Hub"));
+			StartTests.AwaitHubMenu();
 			Commands.Tap("Screen_Hub/BottomGroup/button_Workbench");
 			Assert.True(EngineLoop.RunUntil(() => Game.Instance != null && Game.Instance.Model != null
 				&& Game.Instance.Model.Box.isShown && !Game.Instance.Model.Box.isAnimating && !Game.LoadInProgress));
