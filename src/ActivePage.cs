@@ -25,7 +25,7 @@ public class ActivePage : PageBase
 		{
 			// Restores the undeformed vertices when the held corner changes, so the next fold
 			// starts from the flat page.
-			m_VerticesOrig.CopyTo(m_Mesh.vertices, 0);
+			m_Mesh.vertices = m_VerticesOrig;
 			m_Mesh.RecalculateBounds();
 		}
 		m_EControlCorner = inEControlCorner;
