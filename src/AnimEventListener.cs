@@ -15,6 +15,8 @@ public class AnimEventListener : MonoBehaviour
 
 	private FastList<SoundSource>	m_SoundSourcePool;
 
+	private GameObject	m_SoundPoolRoot;
+
 	void Awake()
 	{
         global::Log.DisableGroup(LogGroup.AnimEvents);
@@ -32,10 +34,42 @@ public class AnimEventListener : MonoBehaviour
 
 		// The pool is built only when Game raises ModelPostChange, so until the first model change
 		// it stays empty and PlaySound finds no free source and plays nothing.
-		Game.Instance.ModelPostChange += delegate(Model model) 
+		Game.Instance.ModelPostChange += OnModelPostChange;
+		Options.Instance.OptionsChanged += OnOptionsChanged;
+	}
+
+	void OnDestroy()
+	{
+		if (Game.Instance != null)
 		{
+			Game.Instance.ModelPostChange -= OnModelPostChange;
+		}
+		if (Options.Instance != null)
+		{
+			Options.Instance.OptionsChanged -= OnOptionsChanged;
+		}
+		if (m_SoundPoolRoot != null)
+		{
+			Destroy(m_SoundPoolRoot);
+		}
+	}
+
+	private void OnOptionsChanged(Options options)
+	{
+		m_SoundSourcePool.ForEach(obj => obj.SetGlobalVolume(options.VolumeSound));
+	}
+
+	private void OnModelPostChange(Model model)
+	{
+			if (m_SoundPoolRoot != null)
+			{
+				Destroy(m_SoundPoolRoot);
+			}
+			m_SoundSourcePool = new FastList<SoundSource>();
+
 			GameObject go = new GameObject("AnimEventListenerSoundPool");
 			go.transform.position = Vector3.zero;
+			m_SoundPoolRoot = go;
 
 			// Ten sources cap the number of sounds from this listener at once; an eleventh request
 			// is dropped while ten are active.
@@ -51,13 +85,8 @@ public class AnimEventListener : MonoBehaviour
 				m_SoundSourcePool.Add(source);
 			}
 
-			// Each model change subscribes another handler and adds ten more sources, so the pool
-			// grows by ten on every change and all of them keep following the sound volume option.
-			Options.Instance.OptionsChanged += delegate(Options options) 
-			{
-				m_SoundSourcePool.ForEach(obj => obj.SetGlobalVolume(options.VolumeSound));	
-			};
-		};
+			// Each model change replaces the previous ten sources with ten new ones, and they follow
+			// the sound volume option through OnOptionsChanged.
 	}
 
 	private void Pokus(AnimationEvent animEvent)
@@ -180,9 +209,9 @@ public class AnimEventListener : MonoBehaviour
 	{
 		yield return new WaitForSeconds(time);
 
-		// If StopClip or StopAllSounds already freed this source, leave it alone, since it may
-		// have been handed out again meanwhile.
-		if (!source.gameObject.activeInHierarchy)
+		// If StopClip or StopAllSounds already freed this source, or the pool was rebuilt, leave it
+		// alone, since it may have been handed out again meanwhile.
+		if (source == null || !source.gameObject.activeInHierarchy)
 		{
 			yield break;
 		}
