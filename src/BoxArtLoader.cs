@@ -31,8 +31,12 @@ public sealed class BoxArtLoader : SingletonMonoBehaviourPersistent<BoxArtLoader
             return null;
 
         //check if container already have box art downloaded
-        if (m_downloadCache.Exists(item => item.getInfo.ProductType == obj.type && item.getIndex == obj.index))
+        CachedBoxArt downloading = m_downloadCache.Find(item => item.getInfo.ProductType == obj.type && item.getIndex == obj.index);
+        if (downloading != null)
+        {
+            downloading.AddSubscriber(obj);
             return null;
+        }
 
         ProductInfo info = pil.GetRawItem(obj.index, obj.type);
 
