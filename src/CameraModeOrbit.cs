@@ -923,6 +923,11 @@ public class CameraModeOrbit : CameraMode
 			}
 		}
 
+		if (m_BlackBoard.Desire.OrbitCamera.ECameraAllign == E_CameraAlign.Custom)
+		{
+			sECameraAlign = E_CameraAlign.Custom;
+		}
+
 		if (!sProcessAllign)
 		{
 			// Starts restoring an external camera pose. It is converted into orbit angles, a zoom
