@@ -48,7 +48,7 @@ public static class ColliderUtils
         Vector3 halfHeightDirection = Vector3.zero;
         // cap.direction picks the axis through the Vector3 indexer: 0 is x, 1 is y, 2 is z. Any
         // other value throws.
-        halfHeightDirection[cap.direction] = cap.height / 2;
+        halfHeightDirection[cap.direction] = Mathf.Max(0f, cap.height / 2 - cap.radius);
 
         Vector3 l0 = cap.center - halfHeightDirection;
         Vector3 l1 = cap.center + halfHeightDirection;
@@ -144,10 +144,10 @@ public static class ColliderUtils
                 float radius = capsuleColl.radius * Mathf.Max(scale.x, scale.z);
                 
                 float area = Mathf.PI * radius * radius; // one of circles area
-                float volCylinder = area * height;
+                float volCylinder = area * Mathf.Max(0f, height - 2f * radius);
                 // area * radius * 4/3 equals 4/3*pi*r^3, one whole sphere from the two halves.
-                // Example: r = 1, h = 2 gives a cylinder of about 6.28 plus spheres of about 4.19,
-                // about 10.47 in total.
+                // Example: r = 1, h = 2 gives a cylinder of 0 plus spheres of about 4.19,
+                // about 4.19 in total.
                 float volSpheres = area * radius * (4f / 3f); // the same area for two halves of the sphere
                 return volCylinder + volSpheres; 
             }
