@@ -105,6 +105,9 @@ public class CrossSection : MonoBehaviour
         {
             for (int j = 0; j < meshRenderers[i].sharedMaterials.Length; j++)
             {
+                if (meshRenderers[i].sharedMaterials[j] == null)
+                    continue;
+
                 string instance = material.name + " (Instance)";
 
                 if(meshRenderers[i].sharedMaterials[j].name == material.name)
@@ -236,7 +239,7 @@ public class CrossSection : MonoBehaviour
         {
             for (int j = 0; j < MaterialsToHide.Count; ++j)
             {
-                if (materialGroup.m_Materials[i].name == MaterialsToHide[j].name)
+                if (MaterialsToHide[j] != null && materialGroup.m_Materials[i].name == MaterialsToHide[j].name)
                 {
                     for (int k = 0; k < MaterialReferences[j].Count; ++k)
                     {
