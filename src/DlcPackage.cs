@@ -81,6 +81,12 @@ public class DlcPackage
             {
                 yield return 0;
 
+                if (m_Www == null)
+                {
+                    m_LoadingAssetBundle = false;
+                    yield break;
+                }
+
                 // timeout
                 if(progress == m_Www.progress)
                 {
@@ -181,7 +187,7 @@ public class DlcPackage
 
     public void Release(bool unloadAllLoadedObjects = false)
     {
-        UnloadAssetBundle();
+        UnloadAssetBundle(unloadAllLoadedObjects);
 
         if (theObject)
         {
