@@ -138,6 +138,7 @@ public class DragGroup
             // original.
             Vector3 pos = originalGroup.parts[rootParts[i]].transform.position - originalGroup.position;
             Part rootPart = CreateRootPartInstance(originalGroup.parts[rootParts[i]], newGroup, pos);
+            SetShader(rootPart, shader, waitForEndOfFrame);
             FillGroup(rootPart, newGroup, shader, waitForEndOfFrame, originalGroup.position);
         }
 
@@ -273,7 +274,9 @@ public class DragGroup
             OcclusionGroup.SetLayer("Drag");
             OcclusionGroup.Destroy(true);
         }
+        int savedLayer = OriginalLayer;
         OcclusionGroup = CreateInstance(originalGroup, GameCamera.Instance.OcclusionReadbackShader, " [occl]");
+        OriginalLayer = savedLayer;
         OcclusionGroup.SetLayer("Occlusion");
         OcclusionGroup.position = originalGroup.position;
         OcclusionGroup.Show(E_ShowStyle.Normal);
