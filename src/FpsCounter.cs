@@ -91,13 +91,13 @@ public class FpsCounter : MonoBehaviour
 			}
 		}
 
-		// The parent object is deactivated at start, so the counter stays hidden until something
-		// activates it again.
+		// The parent object is shown or hidden at start according to showFpsCounter; a hidden
+		// counter stays hidden until something activates it again.
 		Transform parent = this.transform.parent;
 		GameObject goRoot = (null != parent) ? parent.gameObject : null;
 		if (null != goRoot)
 		{
-			goRoot.SetActive(false);
+			goRoot.SetActive(showFpsCounter);
 		}
 	}
 
