@@ -94,7 +94,10 @@ public class Game:TelrotroBase
 		// Writes the save whenever this object goes away, including the duplicate destroyed in
 		// Awake.
 		GameSave.Write();
-		Instance=null;
+		if(Instance==this)
+		{
+			Instance=null;
+		}
 	}
 
 	void AssetLoaded(GameObject parent, UnityEngine.Object asset, string url, bool failed)
@@ -104,6 +107,7 @@ public class Game:TelrotroBase
 		if(!parent||!asset)
 		{
 			m_Model=null;
+			LoadInProgress=false;
 			HideLoadingScreen();
 			GuiFader.FadeOut(.25f);
 			return;
