@@ -580,10 +580,10 @@ public class GameCamera : MonoBehaviour
             Bounds cameraSpaceBounds = TelrotroUtils.ComputeBoundsOfAABB(group.bounds, TextureCamera.worldToCameraMatrix);
 
             // Picks the half-height that fits both axes. For example, with aspect 2, a half-height
-            // of 1 and a half-width of 3 give 1*2 < 3, so the size is 3.
+            // of 1 and a half-width of 3 give 1*2 < 3, so the size is 3/2 = 1.5.
             float orthoSize = cameraSpaceBounds.extents.y * TextureCamera.aspect > cameraSpaceBounds.extents.x
             ? cameraSpaceBounds.extents.y
-            : cameraSpaceBounds.extents.x;
+            : cameraSpaceBounds.extents.x / TextureCamera.aspect;
 
             TextureCamera.orthographicSize = orthoSize;
         }
