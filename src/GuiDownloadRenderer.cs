@@ -232,7 +232,11 @@ public class GuiDownloadRenderer : GuiListItemRenderer
         float runTime = Time.realtimeSinceStartup - m_Data.dlcPackage.loadStartTime;
         // Remaining time is total estimated time minus elapsed: with 30 s run at 0.25 progress,
         // 30/0.25 - 30 = 90 s, rounded up to whole seconds. At zero progress the division has no
-        // finite result.
+        // finite result, so the time shown is left as it is.
+        if (progressInternal <= 0.0f)
+        {
+            return;
+        }
         var ts = System.TimeSpan.FromSeconds(Mathf.CeilToInt(runTime / progressInternal - runTime));
         m_Time.Text = string.Format(TextDatabase.Localize[REMAINING_TIME], ts.ToAdaptiveString(GeoRegion.Europe));
     }
