@@ -133,6 +133,7 @@ public abstract class GuiFrontendTelrotro : GuiFrontend
         }
         
         GuiViewPopupError popup = ShowScreen<GuiViewPopupError>();
+        if (popup == null) return;
 
         switch (error)
         {
@@ -186,6 +187,7 @@ public abstract class GuiFrontendTelrotro : GuiFrontend
                 // Bytes to whole megabytes, rounded down; under 1 MB is shown as 1 MB, e.g. 500000
                 // bytes gives 0 and is shown as "1 MB".
                 long freeSpaceNeededMB = freeSpaceNeeded / 1024 / 1024;
+                if (ActiveFrontend.FastIsNull()) return;
                 GuiViewPopupOk popup = (GuiViewPopupOk) ActiveFrontend.PushView(viewName_PopupDiskFull);
                 popup.Text.Text = string.Format(TextDatabase.Localize[2053], (freeSpaceNeededMB > 0 ? freeSpaceNeededMB : 1) + " MB");
                 cacheFull = true;
