@@ -744,7 +744,7 @@ public class GuiInventory : MonoBehaviour, IGuiListDataProvider
     private IEnumerator OnApplicationFocus(bool pause)
     {
         yield return null;
-		if (!pause)
+		if (pause)
 		{
 			RepaintButtons();
 		}
