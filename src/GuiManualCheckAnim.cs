@@ -204,7 +204,7 @@ public sealed class GuiManualCheckAnim : MonoBehaviour
             // scale.
             m_HiddingAnim.StartFrom(finalPoint, destPoint, m_HiddingAnim.InitialScale * aScale);
         }
-        else
+        else if (m_HiddingAnim != null)
         {
             // Any finish event that is not animated stops a running animation.
             m_HiddingAnim.Stop();
