@@ -55,8 +55,9 @@ public abstract class GuiMenuCommon : GuiMenu
 
 	protected override void OnHidden()
 	{
-		// Stops the highlight coroutine; its flag is not reset here.
+		// Stops the highlight coroutine and resets its flag.
 		StopAllCoroutines();
+		m_HightLightingActive = false;
 		base.OnHidden();
 	}
 	
