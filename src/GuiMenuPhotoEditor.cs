@@ -455,7 +455,7 @@ public class GuiMenuPhotoEditor : GuiMenu
 	{
 		yield return new WaitForEndOfFrame();
 
-		if (!pause)
+		if (pause)
 		{
 			m_PhotoEditorPhotosInventory.RefreshState();
 			PhotoEditor.Instance.RenderBorderIcons();
