@@ -29,7 +29,7 @@ public class GuiMenuPhotoGallery : GuiMenu
 	
 	protected override void OnDeinitialize()
 	{
-		if (null != PhotoEditor.Instance)
+		if (null != Hub.Instance)
 		{
 			Hub.Instance.ShowPhotoAlbum -= OnShowPhotoAlbum;
 		}
