@@ -487,7 +487,7 @@ public abstract class GuiMenuProductBase : GuiMenu, IGuiListDataProvider
     {
         // The same out-of-range rule as the renderer: the -1 selection or an index past the list
         // means "All".
-        string icat = (currValue < m_FilterCategories.Count) ? m_FilterCategories[currValue] : "All";
+        string icat = (currValue >= 0 && currValue < m_FilterCategories.Count) ? m_FilterCategories[currValue] : "All";
         RepaintPage( icat, ProductIndexLoader.Instance.currentMainCategory, true);
     }
 
@@ -621,7 +621,7 @@ public abstract class GuiMenuProductBase : GuiMenu, IGuiListDataProvider
     /// </summary>
     IEnumerator OnApplicationFocus(bool pause)
     {
-        if (pause)
+        if (!pause)
         {
             yield break;
         }
