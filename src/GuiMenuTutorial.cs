@@ -478,7 +478,7 @@ public sealed class GuiMenuTutorial : GuiMenu
     {
         if (yesNo)
         {
-            if (rnd.Name == "ItemRenderer2")
+            if (rnd.Name == "ItemRenderer2" && tutorial.progress == Tutorial.E_Progress.SlideInventory)
             {
                 GuiInventoryRenderer.CanBePlaced -= OnCanBePlaced;
                 tutorial.Advance(true, false, true);

@@ -120,6 +120,22 @@ namespace Telrotro.Tests {
 			Assert.True(EngineLoop.QuitRequested);
 		}
 
+		// The inventory slid before the tutorial asks for it moves the tutorial on by no step: the camera's steps follow.
+		[Fact]
+		public void SlidingTheInventoryEarlySkipsNoTutorialStep() {
+			Commands.FrameSleep = 0;
+			Scenes.Register();
+			EngineLoop.LoadScene("hub");
+			foreach (string line in ReadmeBlock(0)) {
+				if (line.Contains("\"orbit\"")) break;
+				Commands.Run(line, TextWriter.Null);
+			}
+			Tutorial.E_Progress step = Tutorial.Instance.progress;
+			Commands.Drag("Screen_Workbench/scroller_Inventory/ItemRenderer1", 0, -100);
+			Commands.Frames(60);
+			Assert.Equal(step, Tutorial.Instance.progress);
+		}
+
 		// The README's walk-through blocks (0: the first run, from the start's command line; 1: the hub's menus), each to the
 		// blank line that ends it.
 		static IEnumerable<string> ReadmeBlock(int block) {
