@@ -210,7 +210,8 @@ public class GuiMenuWorkbench : GuiMenuCommon
 
 		m_ButtonAssemble.IsVisible 	= false;
 		m_ButtonAssemblePage.IsVisible = false;
-		m_ButtonMyModels.IsVisible 	= false;
+		if( m_ButtonMyModels != null )
+			m_ButtonMyModels.IsVisible 	= false;
 	}
 
 	protected override void OnDeinitialize()
@@ -247,7 +248,8 @@ public class GuiMenuWorkbench : GuiMenuCommon
 
 		m_ButtonAssemble.IsVisible = !GuiMenu.debugHidden;
 		m_ButtonAssemblePage.IsVisible = !GuiMenu.debugHidden;
-		m_ButtonMyModels.IsVisible = !GuiMenu.debugHidden;
+		if( m_ButtonMyModels != null )
+			m_ButtonMyModels.IsVisible = !GuiMenu.debugHidden;
 	}
 	
 	protected override void OnVisible()
@@ -654,7 +656,8 @@ public class GuiMenuWorkbench : GuiMenuCommon
 		// Hide all model closer
 		m_ButtonAssemble.IsVisible 	= false;
 		m_ButtonAssemblePage.IsVisible = false;
-		m_ButtonMyModels.IsVisible 	= false;
+		if( m_ButtonMyModels != null )
+			m_ButtonMyModels.IsVisible 	= false;
 
 
 	}
