@@ -139,6 +139,10 @@ public class GuiPaintsInventory : MonoBehaviour, IGuiListDataProvider
 		if (Game.Instance != null)
 		{
 			Game.Instance.ModelPreChange += OnModelPreChange;
+			if (model != null)
+			{
+				OnModelPreChange(null, model);
+			}
 		}
 	}
 
@@ -152,6 +156,13 @@ public class GuiPaintsInventory : MonoBehaviour, IGuiListDataProvider
 		if (Game.Instance != null)
 		{
 			Game.Instance.ModelPreChange -= OnModelPreChange;
+			if (model != null)
+			{
+				model.PaintPart -= OnPaintPart;
+				model.ApplySticker -= OnApplySticker;
+				model.DeleteSticker -= OnDeleteSticker;
+				model.PartTapped -= OnPartTapped;
+			}
 		}
 	}
 
@@ -215,9 +226,9 @@ public class GuiPaintsInventory : MonoBehaviour, IGuiListDataProvider
 			newModel.PartTapped += OnPartTapped;
 		}
 
-		// Undo records and used paints belong to the old model, so they are dropped only on a real
-		// swap between two models, not on first load or unload.
-		if (oldModel != null && newModel != null)
+		// Undo records and used paints belong to the old model, so they are dropped whenever a
+		// model is unloaded or swapped, but not on first load.
+		if (oldModel != null)
 		{
 			m_PaintUndo.Clear();
 			DiscardUsedPaints(true);
@@ -364,14 +375,15 @@ public class GuiPaintsInventory : MonoBehaviour, IGuiListDataProvider
 
 	public void SetSelectedPaint(ItemPaint item, bool saveSelection = true)
 	{
-		// Reselecting the same item returns early, so PaintChanged fires only on a real change.
-		// Passing null clears the selection because IndexOf gives -1.
+		// The list shows the item even when it is reselected; reselecting the same item then
+		// returns early, so PaintChanged fires only on a real change. Passing null clears the
+		// selection because IndexOf gives -1.
+		m_Scroller.Selection = m_FilteredItems.IndexOf(item);
 		if (PaintShop.Instance.selectedPaint == item)
 		{
 			return;
 		}
 
-		m_Scroller.Selection = m_FilteredItems.IndexOf(item);
 		PaintShop.Instance.selectedPaint = item;
 
 		//--- perform this action after scroller change
@@ -494,7 +506,7 @@ public class GuiPaintsInventory : MonoBehaviour, IGuiListDataProvider
 		{
 			index = PaintShop.Instance.paintManager.paints.FindIndex((Paint p) => p.category == category);
 		}
-		else if (ItemPaintUseMaskExtension.HasFlag(m_FilteredItems[0].useMask, UseMask))
+		else if (m_FilteredItems.Count > 0 && ItemPaintUseMaskExtension.HasFlag(m_FilteredItems[0].useMask, UseMask))
 		{
 			index = 0;
 		}
@@ -659,7 +671,10 @@ public class GuiPaintsInventory : MonoBehaviour, IGuiListDataProvider
 
 			// Analytics reports the selected paint even when called from undo, where the paint
 			// applied may be a different one.
-			Analytics.ReportPaintUsed(model.ProductInfo.ProductId, PaintShop.Instance.selectedPaint.paint.name, PaintShop.Instance.selectedPaint.paint.category.name, false, model.TimeSinceBuildStarted);
+			if (PaintShop.Instance.selectedPaint != null)
+			{
+				Analytics.ReportPaintUsed(model.ProductInfo.ProductId, PaintShop.Instance.selectedPaint.paint.name, PaintShop.Instance.selectedPaint.paint.category.name, false, model.TimeSinceBuildStarted);
+			}
 		}
 	}
 
