@@ -323,14 +323,21 @@ public class GuiPhotoEditorPhotosInventory : MonoBehaviour
 
 			m_Scroller = scroller;
 			m_Scroller.Scrolled += ImageScrolled;
-			m_Scroller.Scrolling += () => m_IsScrolling = true;
+			m_Scroller.Scrolling += ImageScrolling;
 		}
 
 		public static int PRERENDERED_ITEMS_COUNT = 3;
 
 		public void Destroy()
 		{
+			m_Scroller.Scrolled -= ImageScrolled;
+			m_Scroller.Scrolling -= ImageScrolling;
 			m_Parent = null;
+		}
+
+		private void ImageScrolling()
+		{
+			m_IsScrolling = true;
 		}
 
 		public ItemPhoto GetItem(int index)
