@@ -182,8 +182,9 @@ public sealed class GuiStickerGizmo : GuiControl
 	/// </returns>
 	public Coroutine AlignToCenter()
 	{
-		// While hidden, only the position is reset, with no camera move.
-		if (!this.IsVisible)
+		// While hidden, or with no sticker to align to, only the position is reset, with no camera
+		// move.
+		if (!this.IsVisible || this.StickerId < 0)
 		{
 			this.ResetTransforms(true, false, false);
 		}
