@@ -133,9 +133,9 @@ public class HubCamera : MonoBehaviour
                 return;
             }
 
-            // The old position is saved, so the next frame compares against where the camera was a
-            // frame ago.
-            m_PrevPos = m_Transform.position;
+            // The new position is saved, so the next frame compares against where the camera is
+            // placed now.
+            m_PrevPos = NewTransform.position;
 
             m_Transform.position = NewTransform.position;
             m_Transform.rotation = NewTransform.rotation;
