@@ -109,18 +109,21 @@ public class Manual:MonoBehaviour
 	void Awake()
 	{
 		m_Book = GetComponentInChildren<Book>();
-		// Registers itself only with a Book present, but the handlers below are hooked regardless
-		// and use Game.Instance without a null check.
+		// Registers itself only with a Book present; the handlers below are hooked whenever
+		// Game.Instance exists.
 		if (null != m_Book && null != Game.Instance)
 		{
 			Game.Instance.AssemblyManual = this;
 		}
 
-		Game.Instance.ShowPhotoStudio += OnShowPhotoStudio;
-		Game.Instance.ShowPaintShop += OnShowPaintShop;
-		Game.Instance.ShowStickerShop += OnShowStickerShop;
-		Game.Instance.ShowWorkbench += OnShowWorkbench;
-		Game.Instance.ShowGameMode += OnShowGameMode;
+		if (null != Game.Instance)
+		{
+			Game.Instance.ShowPhotoStudio += OnShowPhotoStudio;
+			Game.Instance.ShowPaintShop += OnShowPaintShop;
+			Game.Instance.ShowStickerShop += OnShowStickerShop;
+			Game.Instance.ShowWorkbench += OnShowWorkbench;
+			Game.Instance.ShowGameMode += OnShowGameMode;
+		}
 	}
 
 	void Start()
