@@ -25,7 +25,8 @@ public class ModelCollection : MonoBehaviour
 
     void OnDestroy()
     {
-        Instance = null;
+        if (Instance == this)
+            Instance = null;
     }
 
     public void Show(bool show)
