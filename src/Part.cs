@@ -622,11 +622,10 @@ public class Part : MonoBehaviour
         Material[] materials = m_DefaultMaterials;
         for (int i = 0; i < paintMemory.Count; ++i)
         {
-            // With a sub-part given, the first record for that sub-part is reset whatever its
-            // index; materialIndex is used only for the part's own records.
+            // With a sub-part given, the record for that sub-part and materialIndex is reset.
             if (subPart != null)
             {
-                if (paintMemory[i].subPart == subPart)
+                if ((paintMemory[i].subPart == subPart) && (materialIndex == paintMemory[i].index))
                 {
                     ResetPaintOnSubPart(paintMemory[i]);
                     // Only one record is removed, and the loop breaks right after, so removing
@@ -653,9 +652,8 @@ public class Part : MonoBehaviour
         {
             if (subPart != null)
             {
-                // As in ResetPaint, a sub-part matches on the sub-part alone; the index is
-                // ignored.
-                if (paintMemory[i].subPart == subPart)
+                // As in ResetPaint, a sub-part matches on both the sub-part and the index.
+                if ((paintMemory[i].subPart == subPart) && (materialIndex == paintMemory[i].index))
                     return paintMemory[i];
             }
             else
