@@ -218,6 +218,11 @@ public class PhotoEditor : MonoBehaviour
 
     void OnDestroy()
     {
+        if (Instance != this)
+        {
+            return;
+        }
+
         Instance = null;
 
         selectedPhotoEffect = null;
