@@ -88,6 +88,11 @@ public class PhotoStudio : MonoBehaviour
 	
 	void OnDestroy()
 	{
+		if( Instance != this )
+		{
+			return;
+		}
+		
 		m_TextureFull = null;
 		
 		if( null != m_RenderTexture )
