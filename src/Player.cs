@@ -38,6 +38,8 @@ public class Player : MonoBehaviour, IInputManagerDisabledConditionProvider
 
     private HashSet<string> SoundLocks = new HashSet<string>();
 
+    private bool m_IsFadingOut = false;
+
     private Funds m_Funds = new Funds();
 
     public struct Funds
@@ -111,6 +113,12 @@ public class Player : MonoBehaviour, IInputManagerDisabledConditionProvider
         Player.Instance = null;   
     }
 
+    void OnDisable()
+    {
+        // Running coroutines stop when disabled, so a fade in progress ends here.
+        m_IsFadingOut = false;
+    }
+
    
     void Update()
     {
@@ -139,7 +147,7 @@ public class Player : MonoBehaviour, IInputManagerDisabledConditionProvider
     // Updates volume of continuous sound
     void UpdateLoopSoundVolume()
     { 
-        if(!Audio.isPlaying)
+        if(!Audio.isPlaying || m_IsFadingOut)
             return;        
         Audio.volume = Options.Instance.VolumeSound;
     }
@@ -234,6 +242,7 @@ public class Player : MonoBehaviour, IInputManagerDisabledConditionProvider
         // Wait one frame so that we allow all other defered calls to this fade methode to be applied
         yield return new WaitForEndOfFrame();
         
+        m_IsFadingOut = true;
         // VOLUME FADEOUT
         float step = 1/fadeOutTime;
         // Volume drops by 1 per fadeOutTime seconds, so the fade length scales with the starting
@@ -245,6 +254,7 @@ public class Player : MonoBehaviour, IInputManagerDisabledConditionProvider
             yield return new WaitForEndOfFrame();
         }
         Audio.Stop(); 
+        m_IsFadingOut = false;
     }
     
 }
