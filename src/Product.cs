@@ -217,7 +217,7 @@ public class RealtimeModelShadow : UnityEngine.MonoBehaviour {
         if (0 < m_ProcessShadow || m_RealTimeRender) {
             // When the work group goes from empty to non-empty while exactly one render is
             // pending, a second pass is queued.
-            if (null != m_Model && m_WorkgroupEmpty && !m_Model.WorkGroup.empty && 0 < m_ProcessShadow && 2 > m_ProcessShadow) {
+            if (null != m_Model && null != m_Model.WorkGroup && m_WorkgroupEmpty && !m_Model.WorkGroup.empty && 0 < m_ProcessShadow && 2 > m_ProcessShadow) {
                 ++m_ProcessShadow;
             }
             if (null != m_Model && null != m_Model.WorkGroup) {
@@ -566,7 +566,7 @@ public class RealtimeModelShadow : UnityEngine.MonoBehaviour {
     /// </summary>
     private System.Collections.IEnumerator OnApplicationFocus(bool pause) {
         yield return null;
-        if (!pause && m_Model != null) {
+        if (pause && m_Model != null) {
             OnModelPostChange(m_Model);
         }
         yield break;
