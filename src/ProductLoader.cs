@@ -27,6 +27,11 @@ public class ProductLoader : MonoBehaviour
 
         for (int i = 0; i < m_Products.Count; ++i)
         {
+            if (m_Products[i].dlcPackage == null)
+            {
+                continue;
+            }
+
             // The handler is attached before Load so an asset that reports at once is still
             // caught.
             m_Products[i].dlcPackage.AssetLoaded += OnAssetLoaded;
