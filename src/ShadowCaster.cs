@@ -65,6 +65,24 @@ public class ShadowCaster : MonoBehaviour
             Player.Instance.DragSwaps += DragSwaps;
         }
     }
+
+    void OnDestroy ()
+    {
+        if ( Game.Instance != null )
+        {
+            Game.Instance.ModelPreChange -= ModelPreChange;
+            Game.Instance.ModelPostChange -= ModelPostChange;
+            if ( model != null )
+                model.WorkGroupChanged -= WorkGroupChanged;
+        }
+
+        if ( Player.Instance != null )
+        {
+            Player.Instance.DragBegins -= DragBegins;
+            Player.Instance.DragEnds -= DragEnds;
+            Player.Instance.DragSwaps -= DragSwaps;
+        }
+    }
 	
 	// Update is called once per frame
 	void Update ()
@@ -260,7 +278,7 @@ public class ShadowCaster : MonoBehaviour
     void ModelPostChange (Model newModel)
     {
         // When the model has a skybox, the component disables itself and skips all setup.
-        enabled = !newModel.hasSkybox;
+        enabled = newModel == null || !newModel.hasSkybox;
 
         if ( !enabled )
             return;
