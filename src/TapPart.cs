@@ -161,7 +161,8 @@ public class TapPart : MonoBehaviour
     private IEnumerator _PlaceDelayed( TapPoint tapPoint, bool playSound, float delaySecs )
     {
         yield return new WaitForSeconds( delaySecs );
-        Place( tapPoint, playSound );
+        if ( availableTapPoints.Contains( tapPoint ) )
+            Place( tapPoint, playSound );
     }
 
     private void OnCrossSectionChanged ( CrossSection active )
@@ -393,11 +394,11 @@ public class TapPart : MonoBehaviour
         InitTapPoints();
 
         string[] kwdSeparator = { kwdPointAtTapPart };
-        // Empty entries are dropped. The first entry is the tap part's own name, so it matches no
-        // point and Find returns null for it.
+        // Empty entries are dropped. The first entry is the tap part's own name, so the points
+        // start at the second.
         string[] points = data.Split( kwdSeparator, System.StringSplitOptions.RemoveEmptyEntries );
 
-        for ( int i = 0; i < points.Length; i++ )
+        for ( int i = 1; i < points.Length; i++ )
         {
             // Place is called with whatever Find returns, so every saved name must match an
             // available point A.
@@ -441,6 +442,12 @@ public class TapPart : MonoBehaviour
         bool ret = Place( tapPoint, playSound );
 
         visibleTapPointsIndex.RemoveAt( visibleIndex );
+
+        for ( int i = 0; i < visibleTapPointsIndex.Count; i++ )
+        {
+            if ( visibleTapPointsIndex[i].index > availableIndex )
+                visibleTapPointsIndex[i] = new VisibleTapPoint( visibleTapPointsIndex[i].index - 1, visibleTapPointsIndex[i].pointA );
+        }
 
         return ret;
     }
