@@ -54,7 +54,7 @@ public class TelrotroUtils
                 if (requiredMultiParts[iPart] && group.Contains(requiredMultiParts[iPart]) == false) {
                     return false;
                 }
-            } else {
+            } else if (requiredMultiParts[iPart]) {
                 for (int iRequiredPart = 0; iRequiredPart < requiredMultiParts[iPart].parts.Count; ++iRequiredPart) {
                     if (requiredMultiParts[iPart].parts[iRequiredPart] && group.Contains(requiredMultiParts[iPart].parts[iRequiredPart]) == false) {
                         return false;
@@ -85,6 +85,9 @@ public class TelrotroUtils
     /// </summary>
     public static bool CheckGroupForRequiredMultiPart(List<MultiPart> requiredMultiParts, Group group) {
         for (int iMultiPart = 0; iMultiPart < requiredMultiParts.Count; ++iMultiPart) {
+            if (!requiredMultiParts[iMultiPart]) {
+                continue;
+            }
             for (int iPart = 0; iPart < requiredMultiParts[iMultiPart].parts.Count; ++iPart) {
                 if (requiredMultiParts[iMultiPart].parts[iPart] && group.Contains(requiredMultiParts[iMultiPart].parts[iPart])) {
                     return true;
