@@ -331,10 +331,10 @@ public class GameCamera : MonoBehaviour
                 return;
             }
 
-            // The old transform is saved before the move, so the next frame compares the new
-            // target against where the camera was a frame ago.
-            PrevPos = Transform.position;
-            PrevRot = Transform.rotation;
+            // The new transform is saved, so the next frame compares the new target against where
+            // the camera is placed now.
+            PrevPos = NewTransform.position;
+            PrevRot = NewTransform.rotation;
 
             Transform.position = NewTransform.position;
             Transform.rotation = NewTransform.rotation;
