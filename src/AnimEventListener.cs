@@ -140,11 +140,11 @@ public class AnimEventListener : MonoBehaviour
 		{
 			if(mat.name.StartsWith(materialName))
 			{				
-				bool materialI=(animEvent.intParameter>0);
+				bool fadeIn=(animEvent.intParameter>0);
 				// Values above 1 are capped to 1; nothing caps values below 0.
 				float defaultTarget=Mathf.Min(animEvent.floatParameter,1);//target transparency
 				
-				Coroutines.Start(Fade(mat,defaultTarget,materialI));
+				Coroutines.Start(Fade(mat,defaultTarget,fadeIn));
 				return;
 			}
 		}

@@ -83,7 +83,7 @@ public class BackgroundBase : MonoBehaviour
 			m_TextureGui = new Texture2D( 128, 104, TextureFormat.RGB24, false );
 			m_TextureGui.name = "GuiBackgItem-" + m_TextureName;
 
-			Color[] tmptmptmpTexture = tmpTexture.GetPixels();
+			Color[] srcColorArr = tmpTexture.GetPixels();
 			Color[] destColorArr = m_TextureGui.GetPixels();
 
 			float srcTexWidth = tmpTexture.width;
@@ -108,7 +108,7 @@ public class BackgroundBase : MonoBehaviour
 					int destTexIndex = y * m_TextureGui.width + x;
 					int srcTexIndex = srcTexY * tmpTexture.width + srcTexX;
 
-					destColorArr[destTexIndex] = tmptmptmpTexture[srcTexIndex];
+					destColorArr[destTexIndex] = srcColorArr[srcTexIndex];
 				}
 			}
 			

@@ -186,8 +186,8 @@ public class Bag : MonoBehaviour
 	{
 		for (int i = 0; i < m_HiddenParts.Length; i++) {
 			// Null entries are skipped here, so empty slots in the array never match.
-			bool isReallyBag = m_HiddenParts[i] && m_HiddenParts[i] == dummyPart.gameObject;
-			if (isReallyBag) {
+			bool isHidden = m_HiddenParts[i] && m_HiddenParts[i] == dummyPart.gameObject;
+			if (isHidden) {
 				return true;
 			}
 		}

@@ -81,16 +81,16 @@ public class Coroutines : MonoBehaviour
 	{
 		if (coroutine == null) return false;
 
-		var count = Instance.m_Holders.FindIndex(obj => obj.Coroutine == coroutine);
-		return count != -1;
+		var index = Instance.m_Holders.FindIndex(obj => obj.Coroutine == coroutine);
+		return index != -1;
 	}
 
 	public static bool IsBusy(object owner)
 	{
 		if (owner == null) return false;
 
-		var count = Instance.m_Holders.FindIndex(obj => obj.Owner == owner);
-		return count != -1;
+		var index = Instance.m_Holders.FindIndex(obj => obj.Owner == owner);
+		return index != -1;
 	}
 
 	public static Coroutine Start(IEnumerator routine, bool dontStopOnLoad = false)

@@ -42,7 +42,7 @@ public class FpsCounter : MonoBehaviour
 
 	private Rect m_Rect;
 	private int m_Frames;
-	private float m_Interval;
+	private float m_RateSum;
 	private float m_NextUpdateTime;	
 	private GuiText m_GuiText = null;
 
@@ -112,14 +112,14 @@ public class FpsCounter : MonoBehaviour
 		m_Frames++;
 		// Adds up each frame's rate scaled by timeScale; fps is their mean over the interval. For
 		// example, frames of 0.02 s each give 50.
-		m_Interval += Time.timeScale / Time.deltaTime;
+		m_RateSum += Time.timeScale / Time.deltaTime;
 
 		// m_NextUpdateTime starts at 0, so the first counted frame sets fps straight away.
 		if (m_NextUpdateTime <= Time.timeSinceLevelLoad)
 		{
-			fps = m_Interval / (float)m_Frames;
+			fps = m_RateSum / (float)m_Frames;
 
-			m_Interval = 0f;
+			m_RateSum = 0f;
 			m_Frames = 0;
 			m_NextUpdateTime = Time.timeSinceLevelLoad + updateInterval;
 

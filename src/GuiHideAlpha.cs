@@ -53,16 +53,16 @@ public class GuiHideAlpha : MonoBehaviour
                     // Position and size of this image relative to the background rectangle are
                     // turned into fractions, which then pick the matching part of the background's
                     // texture mapping so the panel shows the piece of background behind it.
-                    var hDivisor = (float)(imagePos.x - backgroundPos.x) / backgroundPos.width;
-                    var wDivisor = (float)(imagePos.y - backgroundPos.y) / backgroundPos.height;
-                    var heightDivisor = (float)imagePos.width / backgroundPos.width;
-                    var widthDivisor = (float)imagePos.height / backgroundPos.height;
+                    var xFraction = (imagePos.x - backgroundPos.x) / backgroundPos.width;
+                    var yFraction = (imagePos.y - backgroundPos.y) / backgroundPos.height;
+                    var widthFraction = imagePos.width / backgroundPos.width;
+                    var heightFraction = imagePos.height / backgroundPos.height;
 
                     Rect mapping = sourceImage.Mapping;
-                    mapping.x = backgroundImage.Mapping.x + backgroundImage.Mapping.width * hDivisor;
-                    mapping.y = backgroundImage.Mapping.y + backgroundImage.Mapping.height * wDivisor;
-                    mapping.width = backgroundImage.Mapping.width * heightDivisor;
-                    mapping.height = backgroundImage.Mapping.height * widthDivisor;
+                    mapping.x = backgroundImage.Mapping.x + backgroundImage.Mapping.width * xFraction;
+                    mapping.y = backgroundImage.Mapping.y + backgroundImage.Mapping.height * yFraction;
+                    mapping.width = backgroundImage.Mapping.width * widthFraction;
+                    mapping.height = backgroundImage.Mapping.height * heightFraction;
                     sourceImage.Mapping = mapping;
                 }
             }

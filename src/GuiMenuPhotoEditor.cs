@@ -451,11 +451,11 @@ public class GuiMenuPhotoEditor : GuiMenu
 	/// Waits to the end of the frame after focus returns, then re-renders icons and reapplies the
 	/// selected photo's effect and border. The parameter is true when focus is gained.
 	/// </summary>
-	IEnumerator OnApplicationFocus(bool pause)
+	IEnumerator OnApplicationFocus(bool focus)
 	{
 		yield return new WaitForEndOfFrame();
 
-		if (pause)
+		if (focus)
 		{
 			m_PhotoEditorPhotosInventory.RefreshState();
 			PhotoEditor.Instance.RenderBorderIcons();

@@ -619,9 +619,9 @@ public abstract class GuiMenuProductBase : GuiMenu, IGuiListDataProvider
     /// waits one frame, then refilters with the loader's current category and keeps the scroll
     /// position.
     /// </summary>
-    IEnumerator OnApplicationFocus(bool pause)
+    IEnumerator OnApplicationFocus(bool focus)
     {
-        if (!pause)
+        if (!focus)
         {
             yield break;
         }

@@ -517,7 +517,7 @@ public class Hub : TelrotroBase
         GameSave.TimeSinceFirstRun = PersistentInfo.Instance.timeSinceFirstRun;
     }
 
-    void OnApplicationFocus(bool pause)
+    void OnApplicationFocus(bool focus)
     {
         Caching.maximumAvailableDiskSpace =  NativeUtils.GetFreeDiskspace() + Caching.spaceOccupied;
     }

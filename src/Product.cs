@@ -303,7 +303,7 @@ public class RealtimeModelShadow : UnityEngine.MonoBehaviour {
                     int projCount = m_CameraCount - (m_CameraCount % m_ProjectorLayers);
                     int camCnt = projCount / m_ProjectorLayers;
                     // This step is in degrees, because it is passed to Quaternion.Euler.
-                    float stepRad = 360f / camCnt;
+                    float stepDegrees = 360f / camCnt;
                     // Each pass draws with alpha 1/projCount, so all passes together add up to
                     // full shadow strength. With 24 projections, each pass uses 1/24.
                     float factor = 1f / projCount;
@@ -316,10 +316,10 @@ public class RealtimeModelShadow : UnityEngine.MonoBehaviour {
                         m_CameraFTAngle.y = m_CameraAngle + (90 - m_CameraAngle) * lk * 1.3f;
                         // Each layer's yaw is offset by a fraction of the step, so cameras in
                         // different layers do not line up.
-                        m_CameraFTAngle.x = stepRad * lk;
+                        m_CameraFTAngle.x = stepDegrees * lk;
                         for (int iCam = camCnt; 0 < iCam--; ) {
                             PrepareCameraAndRender();
-                            m_CameraFTAngle.x += stepRad;
+                            m_CameraFTAngle.x += stepDegrees;
                         }
                     }
 
@@ -534,12 +534,12 @@ public class RealtimeModelShadow : UnityEngine.MonoBehaviour {
         UnityEngine.Vector2[] uv = new UnityEngine.Vector2[vertices.Length];
         for (int i = 0, iEnd = uv.Length; i < iEnd; ++i) {
             UnityEngine.Vector3 vec = vertices[i];
-            UnityEngine.Vector2 mat = uv[i];
+            UnityEngine.Vector2 uvCoord = uv[i];
             // Maps the square's extent onto 0..1. With a largest extent of 1.5, x = -1.5 gives 0
             // and x = 1.5 gives 1.
-            mat.x = (vec.x + modelMaxSize) / shadowPlaneSize;
-            mat.y = (vec.z + modelMaxSize) / shadowPlaneSize;
-            uv[i] = mat;
+            uvCoord.x = (vec.x + modelMaxSize) / shadowPlaneSize;
+            uvCoord.y = (vec.z + modelMaxSize) / shadowPlaneSize;
+            uv[i] = uvCoord;
         }
 
         // - apply data to mesh
@@ -564,9 +564,9 @@ public class RealtimeModelShadow : UnityEngine.MonoBehaviour {
     /// Waits one frame after focus returns, then rebuilds the planes and queues renders for the
     /// current model.
     /// </summary>
-    private System.Collections.IEnumerator OnApplicationFocus(bool pause) {
+    private System.Collections.IEnumerator OnApplicationFocus(bool focus) {
         yield return null;
-        if (pause && m_Model != null) {
+        if (focus && m_Model != null) {
             OnModelPostChange(m_Model);
         }
         yield break;
