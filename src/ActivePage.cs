@@ -68,9 +68,9 @@ public class ActivePage : PageBase
         // the viewer to avoid depth fighting.
         transform.localPosition = inCornerPos - lActivePageFoldCornerLocalTmp + m_ZBufferFix;
         
-        // The angle arrives in radians; 57.29578 converts it to degrees for RotateAround, pivoting
-        // on the held corner about the parent's forward axis.
-        transform.RotateAround( transform.TransformPoint(m_Mesh.vertices[inVeticeIndex]), lAxisAnglesTmp, inCornerAngle * 57.29578f );
+        // The angle arrives in radians; Mathf.Rad2Deg converts it to degrees for RotateAround,
+        // pivoting on the held corner about the parent's forward axis.
+        transform.RotateAround( transform.TransformPoint(m_Mesh.vertices[inVeticeIndex]), lAxisAnglesTmp, inCornerAngle * Mathf.Rad2Deg );
     }
     
     
@@ -117,7 +117,7 @@ public class ActivePage : PageBase
 					// part of the page onto the fold line.
 					if(0.0f < lDot)
 					{
-	                	lVecticePosNew = BookHelper.LineIntersection(lVecticePosNew, new Vector3((float)m_PageWidth, lVecticePosNew.y, 0.0f), m_BisectorBottom, m_BisectorTop, ref lLineIntersection);
+	                	lVecticePosNew = BookHelper.LineIntersection(lVecticePosNew, new Vector3(m_PageWidth, lVecticePosNew.y, 0.0f), m_BisectorBottom, m_BisectorTop, ref lLineIntersection);
 						if(lFoldCornerIntersection == true)
 						{
 							// Projections beyond half the page width are collapsed onto the edge
@@ -133,7 +133,7 @@ public class ActivePage : PageBase
 				{
 					if(0.0f > lDot)
 					{
-						lVecticePosNew = BookHelper.LineIntersection(lVecticePosNew, new Vector3(-(float)m_PageWidth, lVecticePosNew.y), m_BisectorBottom, m_BisectorTop, ref lLineIntersection);
+						lVecticePosNew = BookHelper.LineIntersection(lVecticePosNew, new Vector3(-m_PageWidth, lVecticePosNew.y), m_BisectorBottom, m_BisectorTop, ref lLineIntersection);
 						if(lFoldCornerIntersection == true)
 						{
 							if(lVecticePosNew.x < -m_PageWidthHalf)
@@ -201,7 +201,7 @@ public class ActivePage : PageBase
        		Vector3 lVecTmp = Vector3.Slerp(new Vector3(-1.0f,0.0f,0.0f), lVecClipSpaceFwd, m_ShadowIntensity);
 			
 			float lDir = (E_PageCut.E_PC_Left == m_EPageCut) ? -1.0f : 1.0f;
-			float lShadowLength = (float)m_PageWidth * m_ShadowGradientLenghtFactor;
+			float lShadowLength = m_PageWidth * m_ShadowGradientLenghtFactor;
 			for(int i = 0, c = m_Vertices.Length; i<c; ++i)
 			{
 				float lDot = BookHelper.PointDistanceToLine(m_Vertices[i], m_BisectorBottom, inLineDir) * lDir;

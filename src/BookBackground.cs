@@ -69,7 +69,7 @@ public class BookBackground:MonoBehaviour
         
         // Diagonal of a square with the ring width as its side, i.e. width times sqrt(2), used to
         // place the corner vertices.
-        m_ShadowCornerLength = (float)Mathf.Sqrt(m_ShadowWidthSize*m_ShadowWidthSize + m_ShadowWidthSize * m_ShadowWidthSize);
+        m_ShadowCornerLength = Mathf.Sqrt(m_ShadowWidthSize*m_ShadowWidthSize + m_ShadowWidthSize * m_ShadowWidthSize);
         
         m_Vertices = new Vector3[14];
 

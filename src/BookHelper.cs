@@ -66,8 +66,7 @@ public class BookHelper : UnityEngine.Object
 		// gives a NaN normal.
 		Vector2 normal = new Vector2(-inLineDir.y, inLineDir.x);
         normal.Normalize();
-        float d = Vector2.Dot(inPoint, normal) - Vector2.Dot(inLineBase, normal);
-        return d;
+        return Vector2.Dot(inPoint, normal) - Vector2.Dot(inLineBase, normal);
     }
 
 	public static Vector2 LineNormal(Vector2 inLineBase, Vector2 inLineDir)

@@ -653,12 +653,10 @@ public class Box : MonoBehaviour
     {
         if (!isCoverOpened || bagAnimInProgress)
         {
-            return -1;
+            return invalidIndex;
         }
 
-        Vector3 p = screenPos;
-
-        Ray ray = GameCamera.Instance.BoxCamera.ScreenPointToRay(p);
+        Ray ray = GameCamera.Instance.BoxCamera.ScreenPointToRay(screenPos);
 
         // test all bags, but only return first found or invalid(-1)
         for (int i = 0; i < m_Bags.Count; ++i )
@@ -669,7 +667,7 @@ public class Box : MonoBehaviour
             }
         }
 
-        return -1;
+        return invalidIndex;
     }
 
     private void RememberTouchPoint()
@@ -704,9 +702,7 @@ public class Box : MonoBehaviour
             return false;
         }
 
-        Vector3 p = screenPos;
-
-        Ray ray = GameCamera.Instance.BoxCamera.ScreenPointToRay(p);
+        Ray ray = GameCamera.Instance.BoxCamera.ScreenPointToRay(screenPos);
 
         if (m_Cover.renderer.bounds.IntersectRay(ray))
         {

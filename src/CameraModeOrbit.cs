@@ -770,8 +770,7 @@ public class CameraModeOrbit : CameraMode
 					// Shows the hint once pan comes within 35% of the frame edge on either axis.
 					if(xDif < 0.35f * cornerNew.x || yDif < 0.35f * cornerNew.y)
 					{
-						StaticHint t = StaticHint.Instance;
-						if(!ReferenceEquals(t, null))
+						if(!ReferenceEquals(StaticHint.Instance, null))
 						{
 							m_hintShown = true;
 							SingletonMonoBehaviourPersistent<StaticHint>.Instance.ShowHint(5001, false, StaticHint.E_HintPriority.Low);

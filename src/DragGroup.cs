@@ -866,9 +866,7 @@ public class DragGroup
 
         screenPos.z = (closest - GameCamera.Instance.WorldCamera.transform.position).magnitude;
 
-        Vector3 wp = GameCamera.Instance.WorldCamera.ScreenToWorldPoint(screenPos);
-
-        return wp;
+        return GameCamera.Instance.WorldCamera.ScreenToWorldPoint(screenPos);
     }
     #endregion
 }

@@ -262,7 +262,7 @@ public sealed class GuiMenuGameMode : GuiMenuCommon
 
     private void UpdateButtonJobs()
 	{
-        Model model = Game.Instance.Model as Model;
+        Model model = Game.Instance.Model;
 
         // Saves are keyed by the asset-bundle package name when there is one, else by the model
         // name.

@@ -98,9 +98,7 @@ public class GuiProductInfoBase
             return null;
         }
 
-        ProductInfo infoForGui = ProductIndexLoader.Instance.GetRawItem(m_ItemIndex, m_Type);
-
-        return infoForGui;
+        return ProductIndexLoader.Instance.GetRawItem(m_ItemIndex, m_Type);
     }
 
     private void OnButtonReleased(GuiButton button)

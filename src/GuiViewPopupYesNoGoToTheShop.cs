@@ -20,8 +20,7 @@ public sealed class GuiViewPopupYesNoGoToTheShop : GuiViewPopupYesNo
 		
 		m_Group = GetChild<GuiGroup>(GROUP_CHILD_NAME, false);
 		
-		var btn = CloseButton;
-		btn.Released = button => 
+		CloseButton.Released = button => 
 		{
 			Close();
 			return;

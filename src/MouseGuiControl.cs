@@ -36,7 +36,7 @@ public class MouseGuiControl
 
 	private InputState GetMouseState()
 	{
-		InputState state = new InputState()
+		return new InputState()
 		{
 			Press0_State = GetButtonState(0),
 			Press0_Position = Input.mousePosition,
@@ -44,8 +44,6 @@ public class MouseGuiControl
 			Press1_State = GetButtonState(1),
 			Press1_Position = Input.mousePosition
 		};
-
-		return state;
 	}
 
 	public void	Update()

@@ -99,7 +99,7 @@ public class Page : PageBase
 			upPageCutStart.x += m_VerticesOrig[1].x;
 			upPageCutStart.x /= (m_VerticesOrig[1].x - m_VerticesOrig[0].x);
 			// The V offset centres a non-square page: height 2 with width 1 gives -0.5.
-			m_CutLineBase = new Vector2(upPageCutStart.x, ((float)m_PageHeight/(float)m_PageWidth - 1.0f) * (-0.5f));
+			m_CutLineBase = new Vector2(upPageCutStart.x, (m_PageHeight/m_PageWidth - 1.0f) * (-0.5f));
 		
 			m_CutLineDir = new Vector2(-upPageCutDir.y, upPageCutDir.x);
 			if (0 > transform.localPosition.x)

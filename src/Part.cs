@@ -148,8 +148,7 @@ public class Part : MonoBehaviour
         FindBones();
         InitSounds();
 
-        Transform trans = transform;
-        InitRotation = trans.rotation;
+        InitRotation = transform.rotation;
 
     }
 

@@ -28,8 +28,7 @@ public sealed class ProductIndexVersion
         JsonWriter writer = new JsonWriter();
         writer.PrettyPrint = pretty_print;
         JsonMapper.ToJson(this, writer);
-        string data = writer.ToString();
-        return data;
+        return writer.ToString();
     }
 
     public static ProductIndexVersion FromJson(string json_data)
@@ -37,8 +36,7 @@ public sealed class ProductIndexVersion
         if (string.IsNullOrEmpty(json_data))
             return new ProductIndexVersion(0, -1, -1); // missing json file indicates that latest version has been already downloaded
         
-        ProductIndexVersion productIndexVersion = JsonMapper.ToObject<ProductIndexVersion>(json_data);        
-        return productIndexVersion;
+        return JsonMapper.ToObject<ProductIndexVersion>(json_data);
     }
 
     public override string ToString()

@@ -142,8 +142,7 @@ public abstract class StoreToCloud
 		// The property order sets the indices: version 0, fPrefs 1, iPrefs 2, sPrefs 3. Reordering
 		// them breaks InitPrefsData and GetVersion.
 		var data = new { version, fPrefs, iPrefs, sPrefs };
-		string json = JsonMapper.ToJson(data);
-		return json;
+		return JsonMapper.ToJson(data);
 	}
 
 	/// <summary>

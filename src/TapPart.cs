@@ -381,8 +381,7 @@ public class TapPart : MonoBehaviour
 
     public Save_TapPart GetSaveData_Json ()
     {
-        Save_TapPart json = new Save_TapPart( this );
-        return json;
+        return new Save_TapPart( this );
     }
 
     public bool Load ( string data )

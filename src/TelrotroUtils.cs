@@ -252,8 +252,7 @@ public class TelrotroUtils
     ///////////////////////////////////// TUTORIAL MODELS //////////////////////////////////////
 
     public static Model LoadTutorialModel() {
-        Model returnedModel = Resources.Load<Model>("Tutorial/" + Tutorial.Instance.startModel);
-        return returnedModel;
+        return Resources.Load<Model>("Tutorial/" + Tutorial.Instance.startModel);
     }
 
     public static bool IsTutorialModel(ProductInfo productInfo) {
@@ -265,8 +264,7 @@ public class TelrotroUtils
     ////////////////////////////////////// BUILT IN MODELS /////////////////////////////////////
 
     public static Model LoadBuiltInModel(string modelPrefabName) {
-        Model returnedModel = Resources.Load<Model>("BuiltInProducts/" + modelPrefabName);
-        return returnedModel;
+        return Resources.Load<Model>("BuiltInProducts/" + modelPrefabName);
     }
 
     public static ProductInfo LoadBuiltInProduct(string productPrefabName) {
