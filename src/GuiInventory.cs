@@ -56,7 +56,7 @@ public class GuiInventory : MonoBehaviour, IGuiListDataProvider
 	private List<InventoryButton> m_Items = new List<InventoryButton>();
 	private InventoryButton m_CurrentItem = null;
 
-	private int m_DraggedButtonIndex = -1;
+	private int m_DraggedButtonIndex = invalidIndex;
 	private bool m_IsDragActive = false;
 
 	private GuiTransform m_GuiTransform;
@@ -741,10 +741,10 @@ public class GuiInventory : MonoBehaviour, IGuiListDataProvider
     /// <summary>
     /// Waits a frame after focus returns, then re-renders the icons.
     /// </summary>
-    private IEnumerator OnApplicationFocus(bool pause)
+    private IEnumerator OnApplicationFocus(bool focus)
     {
         yield return null;
-		if (pause)
+		if (focus)
 		{
 			RepaintButtons();
 		}

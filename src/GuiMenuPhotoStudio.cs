@@ -164,8 +164,8 @@ protected override void OnInitialize()
 	PhotoStudio.Instance.PhotoRenderTargetIsReady += OnPhotoRenderTargetIsReady;
 	PhotoStudio.Instance.HideGuiOnPhotoStudio += OnHideGuiOnPhotoStudio;
 	m_HiddingImageAnimation = new GuiImageHiddingAnim(m_CapturedPhotoImage, 
-														1.0f, 0.0f,
-														PHOTO_MAIN_TIME, 0.0f);
+														1.0f, PHOTO_FADEIN_TIME,
+														PHOTO_MAIN_TIME, PHOTO_FADEOUT_TIME);
 }
 
 protected override void OnDeinitialize()
@@ -306,9 +306,8 @@ protected override void OnUpdate()
 
 	if(tutorial.finished == false)
 	{
-		// Compares the integer value of the tutorial progress, so the close button stays disabled
-		// below step 21.
-		m_ButtonCloseInventory.IsEnabled =  (int) tutorial.progress >= 21;
+		// The close button stays disabled until the tutorial reaches InPhotoStudio.
+		m_ButtonCloseInventory.IsEnabled =  tutorial.progress >= Tutorial.E_Progress.InPhotoStudio;
 		if(m_FirstPhotoTaken && m_ShootHint.IsVisible == true)
 		{
 			m_ShootHint.IsVisible = false;
@@ -708,9 +707,9 @@ private void ResetPhotoAnimation()
 
 protected override void OnAdvanceTutorial(Tutorial.E_Progress progress, bool stepCompleted, bool advanceImmediately)
 {
-	// Below step 23 the shoot hint shows until the first photo is taken. From step 23 on, it is
-	// hidden and the close button is enabled.
-	if((int)progress < 23)
+	// Before End the shoot hint shows until the first photo is taken. From End on, it is hidden
+	// and the close button is enabled.
+	if(progress < Tutorial.E_Progress.End)
 	{
 		if(m_FirstPhotoTaken)
 		{

@@ -15,10 +15,6 @@ public abstract class GuiViewPopupProductBase : GuiView, IGuiListDataProvider
     #region Constants
 
     private const int NUMBER_OF_SIMILARS = 3;
-    /// <summary>
-    /// Not read here. OnInitialize sets itemsPerPage to the literal 1, so changing this constant
-    /// alone changes nothing.
-    /// </summary>
     private const int NUMBER_OF_ITEMS_PER_PAGE = 1;
 
     private const string NAME_CAPTION_LABEL = "/CaptionLabel";
@@ -359,7 +355,7 @@ public abstract class GuiViewPopupProductBase : GuiView, IGuiListDataProvider
         m_DataProvider = new GuiListProductProvider<GuiProductBundleRenderer>();
         m_DataProvider.scroller = m_Scroller;
         m_DataProvider.defaultMaterial = m_BoxArtDefaultMaterial;
-        m_DataProvider.itemsPerPage = 1;
+        m_DataProvider.itemsPerPage = NUMBER_OF_ITEMS_PER_PAGE;
         m_AmazonButtonAction = m_AmazonButton.GetComponent<ShopButtonAction>();
 
         m_Similars = new List<Similars>(NUMBER_OF_SIMILARS);

@@ -101,8 +101,8 @@ public class GuiViewSettingsControls : GuiViewScreen
         m_InvertY.Value = Options.Instance.CameraSettings.InvertAxisY;
         // Sliders show sensitivity minus 0.05 and the callbacks add it back, e.g. a stored 0.55
         // shows as 0.5 and writes back as 0.55. Both offsets must stay equal.
-        m_SensitivityX.Value = Options.Instance.CameraSettings.SensitivityX - 0.05f;
-        m_SensitivityY.Value = Options.Instance.CameraSettings.SensitivityY - 0.05f;
+        m_SensitivityX.Value = Options.Instance.CameraSettings.SensitivityX - Options.MIN_CAMERA_SENSITIVITY;
+        m_SensitivityY.Value = Options.Instance.CameraSettings.SensitivityY - Options.MIN_CAMERA_SENSITIVITY;
 
         // Fill the switch before setting Selection, because the index refers to the filled list.
         m_ChangeLanguage.FillWithGameLanguages(99);
@@ -122,8 +122,8 @@ public class GuiViewSettingsControls : GuiViewScreen
 	    m_InvertX.ValueChanged = ( GuiToggle toggle ) => { Options.Instance.CameraSettings.InvertAxisX = toggle.Value; };
 	    m_InvertY.ValueChanged = ( GuiToggle toggle ) => { Options.Instance.CameraSettings.InvertAxisY = toggle.Value; };
 
-	    m_SensitivityX.ValueChanged = ( GuiWidget widget, float prevValue, float currValue ) => { Options.Instance.CameraSettings.SensitivityX = 0.05f + currValue; };
-	    m_SensitivityY.ValueChanged = ( GuiWidget widget, float prevValue, float currValue ) => { Options.Instance.CameraSettings.SensitivityY = 0.05f + currValue;  };
+	    m_SensitivityX.ValueChanged = ( GuiWidget widget, float prevValue, float currValue ) => { Options.Instance.CameraSettings.SensitivityX = Options.MIN_CAMERA_SENSITIVITY + currValue; };
+	    m_SensitivityY.ValueChanged = ( GuiWidget widget, float prevValue, float currValue ) => { Options.Instance.CameraSettings.SensitivityY = Options.MIN_CAMERA_SENSITIVITY + currValue;  };
 
 		// Changing language updates both the stored option and the live text database, so open
 		// screens switch without a restart.
