@@ -59,10 +59,15 @@ namespace Telrotro.Tests {
 		// the tutorial's workbench.
 		internal static void HubMenu() {
 			GameSave.TutorialProgress = Tutorial.E_Progress.End.ToString();
+			StartTheHub();
+			AwaitHubMenu();
+		}
+
+		// The start's scenes registered and its first scene, the hub, loaded, with no real-time pause between frames.
+		internal static void StartTheHub() {
 			Commands.FrameSleep = 0;
 			Scenes.Register();
 			EngineLoop.LoadScene("hub");
-			AwaitHubMenu();
 		}
 
 		// The hub's menu on top of its frontend, once the hub has loaded.
@@ -102,9 +107,7 @@ namespace Telrotro.Tests {
 		// gallery, and to the game's own quit.
 		[Fact]
 		public void TheReadmesWalkThroughTakesThePlayerThroughTheTutorialAndTheMenus() {
-			Commands.FrameSleep = 0;
-			Scenes.Register();
-			EngineLoop.LoadScene("hub");
+			StartTheHub();
 			StringWriter output = new StringWriter();
 			foreach (string line in ReadmeBlock(0)) Commands.Run(line, output);
 
@@ -123,9 +126,7 @@ namespace Telrotro.Tests {
 		// The inventory slid before the tutorial asks for it moves the tutorial on by no step: the camera's steps follow.
 		[Fact]
 		public void SlidingTheInventoryEarlySkipsNoTutorialStep() {
-			Commands.FrameSleep = 0;
-			Scenes.Register();
-			EngineLoop.LoadScene("hub");
+			StartTheHub();
 			foreach (string line in ReadmeBlock(0)) {
 				if (line.Contains("\"orbit\"")) break;
 				Commands.Run(line, TextWriter.Null);

@@ -235,9 +235,7 @@ namespace Telrotro.Tests {
 		// step once the step's hint has gone (it bursts by itself); the kit's first part is left for the player to drag.
 		[Fact]
 		public void OpeningTheTutorialKitsBoxAdvancesTheTutorialOnceItsHintIsClosed() {
-			Commands.FrameSleep = 0;
-			Scenes.Register();
-			EngineLoop.LoadScene("hub");
+			StartTests.StartTheHub();
 			Assert.True(EngineLoop.RunUntil(() => Game.Instance != null && Game.Instance.Model != null
 				&& Game.Instance.Model.Box.isShown && !Game.Instance.Model.Box.isAnimating && !Game.LoadInProgress));
 			Assert.Equal(Tutorial.E_Progress.OpenBox, Tutorial.Instance.progress);
