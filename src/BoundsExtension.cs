@@ -26,7 +26,7 @@ public static class BoundsExtension
     /// <summary>
     /// Invalidates this bounds.
     /// </summary>
-    public static void Invalidate(this Bounds bounds)
+    public static void Invalidate(this ref Bounds bounds)
     {
         bounds.extents = INVALID_EXTENTS;
     }

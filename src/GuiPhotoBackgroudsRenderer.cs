@@ -45,6 +45,8 @@ public class GuiPhotoBackgroudsRenderer : GuiListItemRenderer
 
 		m_Image     = GetChild<GuiImage>(false);
 		m_ItemGroup = GetChild<GuiGroup>("Item", false);
+		m_LabelTop    = GetChild<GuiText>("LabelTop", false);
+		m_LabelBottom = GetChild<GuiText>("LabelBottom", false);
 		m_Inventory = Parent.GetComponent<GuiPhotoBackgroudsInventory>();
 		// The unpressed rect is captured once here; UpdateRect inflates from it, so the tile
 		// always returns to this size.

@@ -79,6 +79,9 @@ public class Hub : TelrotroBase
         Screen.sleepTimeout = SleepTimeout.NeverSleep;
 
         InitPlugins();
+        EtceteraAndroidManager.askForReviewWillOpenMarketEvent += new System.Action(AskForReviewWillOpenMarket);
+        EtceteraAndroidManager.askForReviewRemindMeLaterEvent += new System.Action(AskForReviewRemindMeLater);
+        EtceteraAndroidManager.askForReviewDontAskAgainEvent += new System.Action(AskForReviewDontAskAgain);
 
         //BoxArt
         BoxArtLoader.Instance.BoxArtLoaded += OnBoxArtLoaded;
@@ -108,10 +111,6 @@ public class Hub : TelrotroBase
 
         //Rate popup
         EtceteraAndroid.askForReviewSetButtonTitles(TextDatabase.Localize[1039], TextDatabase.Localize[1040], TextDatabase.Localize[1038]);
-
-        EtceteraAndroidManager.askForReviewWillOpenMarketEvent += new System.Action(AskForReviewWillOpenMarket);
-        EtceteraAndroidManager.askForReviewRemindMeLaterEvent += new System.Action(AskForReviewRemindMeLater);
-        EtceteraAndroidManager.askForReviewDontAskAgainEvent += new System.Action(AskForReviewDontAskAgain);
     }
 
     void DeinitPlugins()

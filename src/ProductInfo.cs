@@ -129,6 +129,7 @@ public sealed class BargainInfo : ProductInfo
 
     public BargainInfo(BargainInfo source) : base(source)
     {
+        BargainItemInfo = source.BargainItemInfo;
     }
 
     public override E_ProductType ProductType { get { return E_ProductType.Bargain; } }
